@@ -1,0 +1,130 @@
+using UnityEngine;
+
+public class NpcWaypoint : MonoBehaviour
+{
+	public bool			Vertical					= true;
+	public int			PassingRadius				= 3;
+	public float		KmhLimit					= 50;
+
+	public bool isPassable = true;
+    public NpcWaypoint LastChainLink, NextChainLink;
+    public Orders Order = Orders.None;
+    public bool TurnPoint = false;
+    public bool driveExact = false;
+    public bool minimizeNearCheck = false;
+    public bool WaitUntilFree = false;
+    public bool removeHere = false;
+    public bool TrafficLightControlled = false;
+    public FxOrders FxOrder = FxOrders.None;
+    [HideInInspector]public TrafficLight AssociatedTrafficLight;
+    public bool ReCheck = true;
+
+    public enum Orders
+    {
+        None,
+        WaitForTime,
+        WaitForFree
+    }
+
+    public enum FxOrders
+    {
+        None,
+        BlinkLeft,
+        BlinkRight,
+        DisableBlinker
+    }
+
+    void OnDrawGizmos()
+	{
+		Vector3 TurnIconHeight = transform.position + Vector3.up*0.1f;
+		
+        Gizmos.color = new Color(1, 1, 1, 0.5f);
+		Gizmos.DrawWireSphere (TurnIconHeight, PassingRadius);
+
+        if(ReCheck)
+        {
+            TrafficLightControl[] found = FindObjectsOfType<TrafficLightControl>();
+            foreach (TrafficLightControl drawer in found)
+            {
+                foreach (TrafficLight light in drawer.hLight)
+                {
+                    if (System.Array.IndexOf(light.ConnectedWaypoints, this) != -1)
+                    {
+                        TrafficLightControlled = true;
+                    }
+                }
+                foreach (TrafficLight light in drawer.vLight)
+                {
+                    if (System.Array.IndexOf(light.ConnectedWaypoints, this) != -1)
+                    {
+                        TrafficLightControlled = true;
+                    }
+                }
+                foreach (TrafficLight light in drawer.tLight)
+                {
+                    if (System.Array.IndexOf(light.ConnectedWaypoints, this) != -1)
+                    {
+                        TrafficLightControlled = true;
+                    }
+                }
+            }
+            ReCheck = false;
+        }
+
+        if (WaitUntilFree && TrafficLightControlled)
+        {
+            Debug.LogWarning("[NpcWaypoint]: Warning! You can not WaitUntilFree while this point is controlled by traffic light.");
+            WaitUntilFree = false;
+        }
+
+
+        if (NextChainLink != null && LastChainLink == null)
+        {
+            Gizmos.DrawIcon(TurnIconHeight, TrafficLightControlled ? "gizmo_waypoint_chain_start_tl" : "gizmo_waypoint_chain_start", true);
+            Gizmos.color = Vertical ? Color.magenta : Color.cyan;
+            Gizmos.DrawLine(TurnIconHeight, NextChainLink.transform.position + Vector3.up * .5f);
+
+            if (removeHere)
+            {
+                Debug.LogWarning("[NpcWaypoint]: Warning! You can not remove a npc at the start or inside a chain.");
+                removeHere = false;
+            }
+        }
+        else if (NextChainLink == null && LastChainLink != null)
+        {
+            if(!removeHere)
+            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint_chain_end", true); }
+            else
+            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint_kill", true); }
+
+            Gizmos.color = Color.red;
+            Gizmos.DrawLine (TurnIconHeight, LastChainLink.transform.position + Vector3.up * .5f);
+
+            if(TrafficLightControlled || TurnPoint)
+            {
+                Debug.LogError("[NpcWaypoint]: CAUTION! The end of a chain can not be controlled by a traffic light or be a turn point!");
+                TrafficLightControlled = false;
+                TurnPoint = false;
+            }
+        }
+        else if (NextChainLink != null && LastChainLink != null)
+        {
+            Gizmos.DrawIcon(TurnIconHeight, TrafficLightControlled ? "gizmo_waypoint_chain_tl" : "gizmo_waypoint_chain", true);
+            Gizmos.color = Vertical ? Color.magenta : Color.cyan;
+            Gizmos.DrawLine(TurnIconHeight, NextChainLink.transform.position + Vector3.up * .5f);
+
+            if (removeHere)
+            {
+                Debug.LogWarning("[NpcWaypoint]: Warning! You can not remove a npc at the start or inside a chain.");
+                removeHere = false;
+            }
+        }
+        else
+        {
+            if(!removeHere)
+            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint", true); }
+            else
+            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint_kill", true); }
+        }
+    }
+}
