@@ -17,7 +17,7 @@ public class TeaserController : MonoBehaviour {
 			gSys.Settings.AutoDeturn=false;//important: disable auto detour rescue
 			gSys.Settings.LegacyViewSwitch=true;
 			gSys.Settings.Steering=0;//by default, set to auto
-			gSys.Settings.Quality=gSys.Info.RamOk&&gSys.Info.SizeMul>2f?QualityStage.High:(gSys.Info.RamOk?QualityStage.Mid:QualityStage.Low);
+			gSys.Settings.Quality=gSys.Info.RamOk&&gSys.Info.SizeMul>2f?QualityStage.High:(gSys.Info.RamOk?QualityStage.Medium:QualityStage.Low);
 			gSys.Settings.sTone=gSys.Settings.Quality==QualityStage.High;
 
 			string k=gEncrypt.ACCAH;

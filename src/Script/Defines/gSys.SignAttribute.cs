@@ -21,7 +21,7 @@ public sealed class MissionRecordAttribute : Attribute
 /// <summary>
 /// This property must be flagged as a NotSaveable variable to essentially not save to filesys
 /// </summary>
-[AttributeUsage(AttributeTargets.Property, Inherited = true, AllowMultiple = false)]
+[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 public sealed class NotSaveableAttribute : Attribute
 {
     public NotSaveableAttribute()

@@ -202,4 +202,7 @@ namespace VehicleInfo
     public float shiftUpRpm;
   }
   
+  public enum BlinkModes { Off = 0, Left, Right, Hazard }
+
+  public enum AutoShiftModes { Drive, Reverse, Park }
 }

@@ -37,7 +37,7 @@ public class NpcStatic : MonoBehaviour
 			myWheels[0].wCollider.steerAngle = myWheels[1].wCollider.steerAngle = Random.Range(-23, 23);
 
 		// Low mem object
-		if (gSys.Settings.Quality == QualityMode.Low)
+		if (gSys.Settings.Quality == QualityStage.Low)
 			StartCoroutine(convertToLow());
 
 		SoundAlarm = AlarmLoop && AlarmLoop.clip && AlarmQuit && AlarmQuit.clip;

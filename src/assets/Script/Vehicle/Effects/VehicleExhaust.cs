@@ -54,7 +54,7 @@ public class VehicleExhaust : MonoBehaviour
 	// Set settings in the beginning
 	private void Start()
 	{
-		if(gSys.Settings.Quality != Settings.Qualitys.Low) {
+		if(gSys.Settings.Quality != QualityStage.Low) {
 			// Get communicator
 			com = GetComponent<VehicleCOM>();
 			

@@ -1,0 +1,8 @@
+public enum LodStages
+{
+	Undefined,
+	Near,
+	Medium,
+	Far,
+	Farest
+}
