@@ -115,6 +115,7 @@ public class VehicleCOM : MonoBehaviour
 		if( vInput.Brake > 0.3f )
 		              Data.SlipFactorCombined = Data.SlipBrakeRatio.Convert01( totalSlip/vpSource.wheelState.Length );
 		else          Data.SlipFactorCombined = Data.SlipRatio     .Convert01( totalSlip/vpSource.wheelState.Length );
+		StuckFailCheck();
 	}
 
 	void OnCollisionEnter( Collision cInfo )
