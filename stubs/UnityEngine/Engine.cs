@@ -28,7 +28,6 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
 		static int deferDepth;
 		static int pendingLevel = -1;
-		static int frameCount;
 		static float fixedAccumulator;
 
 		public static void AddScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
@@ -115,8 +114,6 @@ namespace UnityEngine
 			messages[key] = found;
 			return found;
 		}
-
-		internal static bool Has(Component c, string name) { return FindMessage(c.GetType(), name) != null; }
 
 		internal static void Send(Component c, string name, object arg = null)
 		{
@@ -239,7 +236,6 @@ namespace UnityEngine
 		/// <summary>Runs one frame of FrameTime seconds.</summary>
 		public static void Frame()
 		{
-			frameCount++;
 			Time.BeginFrame(FrameTime);
 			Input.BeginFrame();
 			CallStarts();
@@ -526,7 +522,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized)
+			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false))
 				return false;
 			if (IsEngineType(f.DeclaringType))
 				return f.DeclaringType != typeof(Behaviour) || f.Name == "behaviourEnabled";
@@ -581,7 +577,7 @@ namespace UnityEngine
 				return value;
 			object clone = type.IsValueType ? value : Activator.CreateInstance(type);
 			foreach (FieldInfo f in InstanceFields(type))
-				if (!f.IsStatic && !f.IsNotSerialized)
+				if (!f.IsStatic && !f.IsDefined(typeof(NonSerializedAttribute), false))
 					f.SetValue(clone, CopyValue(f.GetValue(value), map, depth + 1));
 			return clone;
 		}

@@ -42,7 +42,6 @@ namespace UnityEngine
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
 		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
 		public static float DeltaAngle(float current, float target)
 		{
@@ -55,13 +54,6 @@ namespace UnityEngine
 			return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 		}
 		public static bool Approximately(float a, float b) { return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), 1.1E-44f); }
-		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
 	}
 
 	[Serializable]
@@ -136,17 +128,10 @@ namespace UnityEngine
 		public Vector3 normalized { get { float m = magnitude; return m > 1E-05f ? this / m : zero; } }
 
 		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
-		public void Normalize() { this = normalized; }
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static Vector3 Project(Vector3 v, Vector3 normal)
-		{
-			float n = Dot(normal, normal);
-			return n < Mathf.Epsilon ? zero : normal * Dot(v, normal) / n;
-		}
-		public static Vector3 ClampMagnitude(Vector3 v, float max) { return v.sqrMagnitude > max * max ? v.normalized * max : v; }
 		public static float Angle(Vector3 from, Vector3 to)
 		{
 			float d = Mathf.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
@@ -280,25 +265,6 @@ namespace UnityEngine
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-			return dot > 0.999999f ? 0f : Mathf.Acos(dot) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float dot = Dot(a, b);
-			if (dot < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); dot = -dot; }
-			if (dot > 0.9995f)
-				return Lerp(a, b, t);
-			float theta = Mathf.Acos(dot);
-			float sa = Mathf.Sin((1f - t) * theta) / Mathf.Sin(theta);
-			float sb = Mathf.Sin(t * theta) / Mathf.Sin(theta);
-			return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb).Normalized();
-		}
-
 		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
 		{
 			t = Mathf.Clamp01(t);
@@ -306,11 +272,6 @@ namespace UnityEngine
 			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).Normalized();
 		}
 
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : Slerp(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
-		}
 
 		public Vector3 eulerAngles
 		{
@@ -382,13 +343,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return new Vector3(
-				Get(0, 0) * p.x + Get(0, 1) * p.y + Get(0, 2) * p.z + Get(0, 3),
-				Get(1, 0) * p.x + Get(1, 1) * p.y + Get(1, 2) * p.z + Get(1, 3),
-				Get(2, 0) * p.x + Get(2, 1) * p.y + Get(2, 2) * p.z + Get(2, 3));
-		}
 	}
 
 	[Serializable]
@@ -403,7 +357,6 @@ namespace UnityEngine
 		public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1f; }
 
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-		public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
 		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 		public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
@@ -412,7 +365,6 @@ namespace UnityEngine
 		public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
 		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f, 1f); } }
 		public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-		public static Color gray { get { return grey; } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -515,7 +467,6 @@ namespace UnityEngine
 	{
 		static System.Random random = new System.Random();
 
-		public static int seed { set { random = new System.Random(value); } }
 		public static float value { get { return (float)random.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }

@@ -16,7 +16,6 @@ namespace UnityEngine
 
 		public string name { get { return objectName; } set { objectName = value; } }
 
-		public int GetInstanceID() { return instanceId; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -193,7 +192,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public bool CompareTag(string tag) { return owner.tag == tag; }
 
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Renderer renderer { get { return owner.renderer; } }
@@ -250,8 +248,6 @@ namespace UnityEngine
 			System.Reflection.MethodInfo m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
 			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
 		}
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -267,7 +263,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
 		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
 		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRot = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -322,8 +317,6 @@ namespace UnityEngine
 		static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public Transform Find(string name)
@@ -357,7 +350,6 @@ namespace UnityEngine
 			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
-		public void Translate(Vector3 translation) { position += rotation * translation; }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{

@@ -95,7 +95,6 @@ namespace UnityEngine
 		public void SetColor(string property, Color value) { properties[property] = value; }
 		public Color GetColor(string property) { object v; return properties.TryGetValue(property, out v) && v is Color ? (Color)v : Color.white; }
 		public void SetFloat(string property, float value) { properties[property] = value; }
-		public float GetFloat(string property) { object v; return properties.TryGetValue(property, out v) && v is float ? (float)v : 0f; }
 		public void SetTexture(string property, Texture value) { properties[property] = value; }
 		public Texture GetTexture(string property) { object v; return properties.TryGetValue(property, out v) ? v as Texture : null; }
 		/// <summary>True for the properties the material has been given (its shader's, as the host sets them up).</summary>
@@ -191,7 +190,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isVisible { get { return rendererEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -248,7 +246,6 @@ namespace UnityEngine
 
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	/// <summary>Base of the screen-space GUI elements; its transform position is a viewport position (0..1).</summary>
 	public class GUIElement : Behaviour
@@ -278,7 +275,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public Font font;
 		public int fontSize;
-		public FontStyle fontStyle;
 		public Vector2 pixelOffset;
 		public TextAnchor anchor;
 		public TextAlignment alignment;
@@ -351,7 +347,6 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		public static int pixelLightCount = 1;
 	}
 
 	public struct LayerMask

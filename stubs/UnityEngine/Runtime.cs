@@ -19,11 +19,9 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
 		public static float timeSinceLevelLoad { get { return time - levelLoadedAt; } }
-		public static int frameCount { get; private set; }
 
 		internal static void BeginFrame(float frameTime)
 		{
-			frameCount++;
 			unscaledDeltaTime = frameTime;
 			unscaledTime += frameTime;
 			deltaTime = frameTime * timeScale;
@@ -37,7 +35,6 @@ namespace UnityEngine
 			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadedAt = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;
-			frameCount = 0;
 		}
 	}
 
@@ -142,7 +139,6 @@ namespace UnityEngine
 	}
 
 	public enum SystemLanguage { English, German, French, Spanish, Italian, Unknown }
-	public enum RuntimePlatform { LinuxPlayer }
 	public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
 	public static class SystemInfo
@@ -156,7 +152,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static int loadedLevel { get; internal set; }
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "ValleyParking");
 
 		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
@@ -215,8 +210,6 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -232,11 +225,6 @@ namespace UnityEngine
 		{
 			string s; int v;
 			return Values.TryGetValue(key, out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			string s; float v;
-			return Values.TryGetValue(key, out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
 		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue)
