@@ -104,7 +104,7 @@ namespace UnityEngine
 			MethodInfo found;
 			if (messages.TryGetValue(key, out found))
 				return found;
-			for (Type t = type; t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
+			for (Type t = type; t != null && !IsEngineType(t); t = t.BaseType)
 			{
 				found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
@@ -511,7 +511,7 @@ namespace UnityEngine
 			return copy;
 		}
 
-		static bool IsEngineType(Type t) { return t.Assembly == typeof(Engine).Assembly; }
+		static bool IsEngineType(Type t) { return t.Namespace == "UnityEngine"; }
 
 		static IEnumerable<FieldInfo> InstanceFields(Type type)
 		{

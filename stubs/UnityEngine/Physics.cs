@@ -363,7 +363,6 @@ namespace UnityEngine
 					rb.force = rb.acceleration = Vector3.zero;
 					continue;
 				}
-				Vector3 before = rb.transform.position;
 				WheelCollider[] wheels = rb.GetComponentsInChildren<WheelCollider>().Where(w => w.enabled).ToArray();
 				if (wheels.Length > 0)
 					Drive(rb, wheels, dt);
@@ -371,7 +370,7 @@ namespace UnityEngine
 					Fall(rb, colliders, dt);
 				rb.force = rb.acceleration = Vector3.zero;
 				if (rb.detectCollisions)
-					Collide(rb, colliders, before);
+					Collide(rb, colliders);
 			}
 			foreach (Joint joint in Engine.FindObjects(typeof(Joint)).Cast<Joint>())
 				Carry(joint);
@@ -440,7 +439,7 @@ namespace UnityEngine
 				t.rotation = Quaternion.AngleAxis(rb.angularVelocity.magnitude * Mathf.Rad2Deg * dt, rb.angularVelocity) * t.rotation;
 		}
 
-		static void Collide(Rigidbody rb, List<Collider> colliders, Vector3 before)
+		static void Collide(Rigidbody rb, List<Collider> colliders)
 		{
 			Collider[] own = colliders.Where(c => c.attachedRigidbody == rb).ToArray();
 			foreach (Collider mine in own)
@@ -450,7 +449,8 @@ namespace UnityEngine
 						continue;
 					var pair = new KeyValuePair<Collider, Collider>(mine, other);
 					Vector3 normal;
-					if (!Overlap(mine, other, out normal))
+					float depth;
+					if (!Overlap(mine, other, out normal, out depth, 0f))
 						continue;
 					Rigidbody otherBody = other.attachedRigidbody;
 					Vector3 relative = rb.velocity - (otherBody != null ? otherBody.velocity : Vector3.zero);
@@ -472,7 +472,7 @@ namespace UnityEngine
 					else
 					{
 						rb.velocity -= normal * into;
-						rb.transform.position = before;
+						rb.transform.position += normal * depth;
 					}
 				}
 		}
@@ -495,7 +495,7 @@ namespace UnityEngine
 		{
 			foreach (var pair in touching.ToList())
 			{
-				if (pair.Key.destroyed || pair.Value.destroyed || !colliders.Contains(pair.Key) || !colliders.Contains(pair.Value) || !Overlap(pair.Key, pair.Value, out _))
+				if (pair.Key.destroyed || pair.Value.destroyed || !colliders.Contains(pair.Key) || !colliders.Contains(pair.Value) || !Overlap(pair.Key, pair.Value, out _, out _, 0.05f))
 				{
 					touching.Remove(pair);
 					if (!pair.Key.destroyed && !pair.Value.destroyed && pair.Key.attachedRigidbody != null)
@@ -505,12 +505,13 @@ namespace UnityEngine
 		}
 
 		/// <summary>Oriented boxes (spheres by their closest point), separating axis test; normal points from other to mine.</summary>
-		static bool Overlap(Collider mine, Collider other, out Vector3 normal)
+		static bool Overlap(Collider mine, Collider other, out Vector3 normal, out float least, float margin)
 		{
 			Vector3 ca, ha, cb, hb; Quaternion ra, rb;
 			mine.Box(out ca, out ha, out ra);
 			other.Box(out cb, out hb, out rb);
 			normal = Vector3.up;
+			least = 0f;
 			if (mine is SphereCollider || other is SphereCollider)
 			{
 				bool mineSphere = mine is SphereCollider;
@@ -522,8 +523,9 @@ namespace UnityEngine
 				Vector3 local = Quaternion.Inverse(br) * (sc - bc);
 				Vector3 closest = bc + br * new Vector3(Mathf.Clamp(local.x, -bh.x, bh.x), Mathf.Clamp(local.y, -bh.y, bh.y), Mathf.Clamp(local.z, -bh.z, bh.z));
 				Vector3 d = sc - closest;
-				if (d.sqrMagnitude > (r + rOther) * (r + rOther))
+				if (d.magnitude > r + rOther + margin)
 					return false;
+				least = r + rOther - d.magnitude;
 				Vector3 n = d.sqrMagnitude > 1E-8f ? d.normalized : (sc - bc).normalized;
 				normal = mineSphere ? n : -n;
 				return true;
@@ -539,18 +541,18 @@ namespace UnityEngine
 						axes.Add(c.normalized);
 				}
 			Vector3 between = ca - cb;
-			float least = float.PositiveInfinity;
+			least = float.PositiveInfinity;
 			foreach (Vector3 axis in axes)
 			{
 				float pa = Mathf.Abs(Vector3.Dot(axesA[0], axis)) * ha.x + Mathf.Abs(Vector3.Dot(axesA[1], axis)) * ha.y + Mathf.Abs(Vector3.Dot(axesA[2], axis)) * ha.z;
 				float pb = Mathf.Abs(Vector3.Dot(axesB[0], axis)) * hb.x + Mathf.Abs(Vector3.Dot(axesB[1], axis)) * hb.y + Mathf.Abs(Vector3.Dot(axesB[2], axis)) * hb.z;
 				float dist = Vector3.Dot(between, axis);
-				float depth = pa + pb - Mathf.Abs(dist);
+				float depth = pa + pb + margin - Mathf.Abs(dist);
 				if (depth <= 0f)
 					return false;
-				if (depth < least)
+				if (depth - margin < least)
 				{
-					least = depth;
+					least = depth - margin;
 					normal = dist >= 0f ? axis : -axis;
 				}
 			}
