@@ -108,16 +108,9 @@ namespace UnityEngine
 		public Bounds(Vector3 center, Vector3 size) { boundsCenter = center; boundsExtents = size * 0.5f; }
 
 		public Vector3 center { get { return boundsCenter; } set { boundsCenter = value; } }
-		public Vector3 size { get { return boundsExtents * 2f; } set { boundsExtents = value * 0.5f; } }
 		public Vector3 extents { get { return boundsExtents; } }
 		public Vector3 min { get { return boundsCenter - boundsExtents; } }
 		public Vector3 max { get { return boundsCenter + boundsExtents; } }
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
 
 		public void Encapsulate(Vector3 point)
 		{
