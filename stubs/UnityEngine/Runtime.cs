@@ -210,6 +210,11 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key)
+		{
+			if (Values.Remove(key))
+				Save();
+		}
 		public static void Save()
 		{
 			Directory.CreateDirectory(Application.persistentDataPath);
