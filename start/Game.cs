@@ -1,5 +1,6 @@
 // The engine's part: each scene and prefab the game's scripts load, built in code with only the objects,
 // children and inspector values the scripts look up.
+using System.Linq;
 using UnityEngine;
 
 public static class Game
@@ -9,11 +10,20 @@ public static class Game
 
 	public static void Register()
 	{
+		// script execution order: the click manager first, then the setting rows that read it, then the menu controls
+		Engine.ExecutionOrder[typeof(UiClickManager)] = -100;
+		Engine.ExecutionOrder[typeof(MenuSettingsButton)] = -50;
 		Engine.AddScene("splash", Splash);
 		Engine.AddScene("policy", Policy);
 		foreach (string loader in new[] { "loader_t", "loader_s", "loader_m", "loader_w" })
 			Engine.AddScene(loader, Loader);
 		Engine.AddScene("tutorial", Tutorial);
+		Engine.AddScene("menu", Menu);
+		foreach (CarName car in System.Enum.GetValues(typeof(CarName)))
+		{
+			string name = car.ToString();
+			Engine.AddPrefab("PlayerMenu/" + name, () => MenuCar(name));
+		}
 		Engine.AddPrefab("UI/Global/RtLoader", RtLoader);
 		Engine.AddPrefab("UI/Controls/mKey_blink_base", () => Texture("mKey_blink_base", Vector3.zero, new Rect(0f, 0f, 120f, 60f)).gameObject);
 	}
@@ -170,5 +180,168 @@ public static class Game
 			Page("LIVES", "Each hit costs a life. Without lives, or time, the mission fails.", "LEBEN", "Jeder Treffer kostet ein Leben. Ohne Leben oder Zeit scheitert die Mission.", player + new Vector3(-10f, 6f, 0f), player),
 			Page("TRAFFIC", "Watch the traffic: other cars do not wait for you.", "VERKEHR", "Achte auf den Verkehr: andere Autos warten nicht auf dich.", player + new Vector3(-15f, 8f, -5f), tc.Npc.position)
 		};
+	}
+
+	static readonly AnimationCurve Linear = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+
+	static GameObject MenuCar(string name)
+	{
+		MenuCar car = new GameObject(name).AddComponent<MenuCar>();
+		foreach (string part in new[] { "body", "wheels", "lights" })
+		{
+			GameObject go = new GameObject(part);
+			go.transform.parent = car.transform;
+			go.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Meshes/" + name + "_" + part);
+			go.AddComponent<MeshRenderer>();
+		}
+		return car.gameObject;
+	}
+
+	/// <summary>A menu template: a parent whose GUITexture and GUIText children start disabled (the scripts enable their copies).</summary>
+	static T Template<T>(string name, Vector2 baseSize, string[] textures, string[] texts) where T : Component
+	{
+		T template = Ui<T>(name, new Vector3(0.5f, 0.5f, 0f));
+		Texture("base", Vector3.zero, new Rect(-baseSize.x * 0.5f, -baseSize.y * 0.5f, baseSize.x, baseSize.y), template.transform).enabled = false;
+		foreach (string texture in textures)
+			Texture(texture, Vector3.forward, new Rect(-24f, -24f, 48f, 48f), template.transform).enabled = false;
+		foreach (string text in texts)
+			Text(text, Vector3.forward, TextAnchor.MiddleCenter, template.transform).enabled = false;
+		return template;
+	}
+
+	static string[] Circles() { return System.Linq.Enumerable.Range(0, 10).Select(i => "circle_" + i).ToArray(); }
+
+	static MenuSettingsButton SettingsRow(string name, Vector3 inside, params string[] captions)
+	{
+		MenuSettingsButton row = Ui<MenuSettingsButton>(name, new Vector3(-0.5f, inside.y, 0f));
+		row.Inside = inside;
+		row.Outside = new Vector3(-0.5f, inside.y, 0f);
+		row.flyCurve = Linear;
+		row.Fields = new MenuSettingsButton.SwitchData[captions.Length];
+		Rect inset = new Rect(-150f, -18f, 300f, 36f);
+		for (int i = 0; i < captions.Length; i++)
+		{
+			string field = name + (captions.Length > 1 && i > 0 ? "_" + captions[i] : "");
+			MenuSettingsButton.SwitchData data = row.Fields[i] = new MenuSettingsButton.SwitchData { CaptionEN = captions[i] };
+			data.Caption = Text("tx_" + field, Vector3.forward, TextAnchor.MiddleCenter, row.transform);
+			data.Positive = Texture(captions.Length > 1 && i == 0 ? field : field + "_on", Vector3.forward, inset, row.transform);
+			if (captions.Length == 1 || i > 0)
+				data.Negative = Texture(field + "_off", Vector3.forward, inset, row.transform);
+		}
+		return row;
+	}
+
+	// the main menu: MenuController with every page's buttons, the templates it copies, the car on show and the music
+	static void Menu()
+	{
+		Vector2 wide = new Vector2(280f, 64f), small = new Vector2(200f, 64f);
+		GameObject cam = new GameObject("camera");
+		Camera camera = cam.AddComponent<Camera>();
+		cam.AddComponent<AudioListener>();
+		MenuController menu = new GameObject("menu").AddComponent<MenuController>();
+		menu.Cam = camera;
+		menu.Look = new GameObject("look").transform;
+		menu.SfxButton = Sound(menu.gameObject, "menu_button");
+		menu.SfxDialog = Sound(menu.gameObject, "menu_dialog");
+
+		MenuController.MainMenuData main = menu.MenuMain;
+		string[] mainNames = { "START", "SETTINGS", "ABOUT", "FACEBOOK", "MORE GAMES", "EXIT" };
+		UiButton[] mainButtons = new UiButton[mainNames.Length];
+		for (int i = 0; i < mainNames.Length; i++)
+			mainButtons[i] = Button("main_" + mainNames[i].ToLowerInvariant().Replace(' ', '_'), new Vector3(0.82f, 0.78f - 0.12f * i, 0f), new Vector3(1.3f, 0.78f - 0.12f * i, 0f), wide, mainNames[i], "");
+		main.Start = mainButtons[0]; main.Settings = mainButtons[1]; main.About = mainButtons[2];
+		main.Fasche = mainButtons[3]; main.More = mainButtons[4]; main.Exit = mainButtons[5];
+		main.LogActionUrl = StatsUrl;
+		main.CameraPos = new Vector3(4f, 1.5f, -6f);
+		main.LookPos = new Vector3(0f, 0.5f, 0f);
+		wsSuperAd ad = new GameObject("superAd").AddComponent<wsSuperAd>();
+		ad.ca = AdsUrl;
+		ad.caa = AdsUrl + "/";
+		ad.ReferenceField = main.More.transform.FindChild("base").guiTexture;
+		main.adf = ad;
+
+		MenuController.SettingsMenuData settings = menu.MenuSettings;
+		settings.Name = Button("settings_name", new Vector3(0.5f, 0.92f, 0f), new Vector3(0.5f, 1.3f, 0f), wide, "SETTINGS", "EINSTELLUNGEN");
+		settings.Back = Button("settings_back", new Vector3(0.1f, 0.08f, 0f), new Vector3(-0.3f, 0.08f, 0f), small, "BACK", "ZURÜCK");
+		settings.MusicMenu = SettingsRow("MusicMenu", new Vector3(0.3f, 0.82f, 0f), "MENU MUSIC");
+		settings.MusicGame = SettingsRow("MusicGame", new Vector3(0.3f, 0.745f, 0f), "GAME MUSIC");
+		settings.Toning = SettingsRow("Toning", new Vector3(0.3f, 0.67f, 0f), "TONING");
+		settings.LegacyViewSwitching = SettingsRow("LegacyView", new Vector3(0.3f, 0.595f, 0f), "LEGACY VIEW SWITCH");
+		settings.AutoDeturn = SettingsRow("AutoDetour", new Vector3(0.3f, 0.52f, 0f), "AUTO DETOUR");
+		settings.RearView = SettingsRow("RearView", new Vector3(0.3f, 0.445f, 0f), "REAR VIEW");
+		settings.ControlScaling = SettingsRow("ControlScaling", new Vector3(0.3f, 0.37f, 0f), "CONTROL SIZES");
+		settings.Quality = SettingsRow("Quality", new Vector3(0.72f, 0.82f, 0f), "QUALITY", "LOW", "MEDIUM", "HIGH");
+		settings.Steering = SettingsRow("Steering", new Vector3(0.72f, 0.5f, 0f), "STEERING", "WHEEL", "TILT", "ARROWS");
+		settings.CameraPos = new Vector3(-3f, 1.2f, -5f);
+		settings.LookPos = new Vector3(0f, 0.5f, 0f);
+
+		MenuController.SettingsMenuScaleData scale = menu.MenuSettingsScale;
+		scale.Name = Button("scale_name", new Vector3(0.5f, 0.92f, 0f), new Vector3(0.5f, 1.3f, 0f), wide, "CONTROL SIZES", "STEUERUNGSGRÖSSE");
+		scale.Back = Button("scale_back", new Vector3(0.1f, 0.08f, 0f), new Vector3(-0.3f, 0.08f, 0f), small, "BACK", "ZURÜCK");
+		scale.extNode = new GameObject("control_sizes").AddComponent<SetupControlSizes>();
+		scale.extNode.ButtonScaleButtons = Button("scale_buttons", new Vector3(0.5f, 0.6f, 0f), new Vector3(0.5f, 1.5f, 0f), new Vector2(360f, 70f), "BUTTONS", "TASTEN");
+		scale.extNode.ButtonScaleWheel = Button("scale_wheel", new Vector3(0.5f, 0.45f, 0f), new Vector3(0.5f, 1.5f, 0f), new Vector2(360f, 70f), "WHEEL", "LENKRAD");
+
+		MenuController.MainAboutData about = menu.MenuAbout;
+		about.Back = Button("about_back", new Vector3(0.1f, 0.08f, 0f), new Vector3(-0.3f, 0.08f, 0f), small, "BACK", "ZURÜCK");
+		about.HeadAuthors = Button("about_authors", new Vector3(0.3f, 0.8f, 0f), new Vector3(-0.3f, 0.8f, 0f), wide, "AUTHORS", "AUTOREN");
+		about.HeadST = Button("about_soundtrack", new Vector3(0.7f, 0.8f, 0f), new Vector3(1.3f, 0.8f, 0f), wide, "SOUNDTRACK", "MUSIK");
+		about.Content = new[] {
+			Button("about_studio", new Vector3(0.3f, 0.7f, 0f), new Vector3(-0.3f, 0.7f, 0f), wide, "QUASAVIO STUDIOS", ""),
+			Button("about_music", new Vector3(0.7f, 0.7f, 0f), new Vector3(1.3f, 0.7f, 0f), wide, "STUDIO SOUNDS", "") };
+		about.DBB = Button("about_reset", new Vector3(0.5f, 0.3f, 0f), new Vector3(0.5f, -0.3f, 0f), wide, "RESET PROGRESS", "FORTSCHRITT LÖSCHEN");
+		about.CameraPos = new Vector3(0f, 3f, -7f);
+		about.LookPos = new Vector3(0f, 0.5f, 0f);
+
+		MenuController.CarSelectData cars = menu.MenuCarSelect;
+		cars.Back = Button("cars_back", new Vector3(0.1f, 0.08f, 0f), new Vector3(-0.3f, 0.08f, 0f), small, "BACK", "ZURÜCK");
+		cars.Previous = Button("cars_previous", new Vector3(0.08f, 0.5f, 0f), new Vector3(-0.3f, 0.5f, 0f), new Vector2(120f, 64f), "<", "");
+		cars.Next = Button("cars_next", new Vector3(0.92f, 0.5f, 0f), new Vector3(1.3f, 0.5f, 0f), new Vector2(120f, 64f), ">", "");
+		cars.Enter = Button("cars_enter", new Vector3(0.5f, 0.12f, 0f), new Vector3(0.5f, -0.3f, 0f), wide, "ENTER", "AUSWÄHLEN");
+		cars.Lock = Button("cars_lock", new Vector3(0.5f, 0.12f, 0f), new Vector3(0.5f, -0.3f, 0f), wide, "LOCKED", "GESPERRT");
+		cars.Name = Button("cars_name", new Vector3(0.5f, 0.9f, 0f), new Vector3(0.5f, 1.3f, 0f), wide, "", "");
+		cars.InfoPoints = Button("cars_points", new Vector3(0.2f, 0.8f, 0f), new Vector3(-0.3f, 0.8f, 0f), wide, "POINTS", "PUNKTE");
+		cars.InfoAchievement = Button("cars_achievements", new Vector3(0.8f, 0.8f, 0f), new Vector3(1.3f, 0.8f, 0f), wide, "ACHIEVEMENTS", "ERFOLGE");
+		cars.Load = Button("cars_loading", new Vector3(0.5f, 0.5f, 0f), new Vector3(0.5f, -0.3f, 0f), small, "LOADING", "LADE");
+		cars.CameraPos = new Vector3(3f, 1.2f, -5f);
+		cars.LookPos = new Vector3(0f, 0.6f, 0f);
+
+		MenuController.MissionSelectData missions = menu.MenuMissionSelect;
+		missions.Back = Button("missions_back", new Vector3(0.1f, 0.08f, 0f), new Vector3(-0.3f, 0.08f, 0f), small, "BACK", "ZURÜCK");
+		missions.Name = Button("missions_name", new Vector3(0.5f, 0.92f, 0f), new Vector3(0.5f, 1.3f, 0f), wide, "", "");
+		missions.Previous = Button("missions_previous", new Vector3(0.06f, 0.48f, 0f), new Vector3(-0.3f, 0.48f, 0f), new Vector2(100f, 64f), "<", "");
+		missions.Next = Button("missions_next", new Vector3(0.94f, 0.48f, 0f), new Vector3(1.3f, 0.48f, 0f), new Vector2(100f, 64f), ">", "");
+		missions.CameraPos = new Vector3(0f, 6f, -4f);
+		menu.MissionDisplay.CameraPos = new Vector3(0f, 8f, -2f);
+
+		GameObject blend = new GameObject("superblend");
+		UiTextureBuilder blendTex = blend.AddComponent<UiTextureBuilder>();
+		blendTex.TexName = "superblend";
+		blendTex.Stretch = UiTextureBuilder.StretchMode.FullScreen;
+		blendTex.AnchorAt = UiTextureBuilder.Anchors.BottomLeft;
+		menu.SuperBlend = blend.AddComponent<Superblend>();
+
+		menu.LoadedCar.MatBody = new Material();
+		menu.LoadedCar.MatWheel = new Material();
+		menu.LoadedCar.MatLight = new Material();
+		menu.LoadedCar.MatShadow = new Material();
+		menu.LoadedCar.ShadeBody = Resources.Load<Cubemap>("Cubemaps/body");
+		menu.LoadedCar.ShadeWheels = Resources.Load<Cubemap>("Cubemaps/wheels");
+		GameObject leak = new GameObject("light_leak");
+		leak.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Meshes/light_leak");
+		menu.LightLeak.Source = leak.AddComponent<MeshRenderer>();
+		menu.LightLeak.Mat = menu.LightLeak.Source.sharedMaterial = new Material();
+
+		MenuMissionButton card = Template<MenuMissionButton>("mission_card", new Vector2(240f, 180f), Circles().Concat(new[] { "aDone", "aUndone" }).ToArray(), new[] { "number", "points", "rating_prefix", "rating_sign" });
+		card.Slow = card.Medium = card.Fast = Linear;
+		card.transform.position = new Vector3(0.5f, -1f, 0f);
+		Template<MenuMissionDialog>("mission_dialog", new Vector2(640f, 320f), Circles().Concat(new[] { "icon_achie", "icon_achie_done", "icon_timer", "icon_trailer", "icon_record" }).ToArray(),
+			new[] { "number", "txRecord", "txStart", "txCancel", "rating_prefix", "rating_sign" }).flyCurve = Linear;
+		Template<MenuUnlockInfo>("unlock_info", new Vector2(600f, 40f), new[] { "status_pos", "status_neg" }, new[] { "msg" }).flyCurve = Linear;
+
+		Text("version", new Vector3(0.5f, 0.02f, 1f), TextAnchor.LowerCenter).gameObject.AddComponent<UiShwubble>();
+		GameObject music = new GameObject("menu_music");
+		Sound(music, "menu_music").loop = true;
+		music.AddComponent<AudioFadeIn>();
 	}
 }

@@ -102,16 +102,17 @@ public static class Program
 		foreach (GameObject go in Engine.Objects.Where(g => g.activeInHierarchy))
 		{
 			GUIText text = go.GetComponent<GUIText>();
-			if (text != null && text.enabled && text.text.Length > 0)
+			Rect screen = new Rect(0f, 0f, Screen.width, Screen.height);
+			if (text != null && text.enabled && text.text.Length > 0 && text.color.a > 0.01f && screen.Contains(text.ScreenPosition))
 			{
 				Vector2 p = text.ScreenPosition;
 				Console.WriteLine("  text \"" + text.text.Replace("\n", "\\n") + "\" at " + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y));
 			}
 			GUITexture tex = go.GetComponent<GUITexture>();
-			if (tex != null && tex.enabled)
+			Rect r = tex != null ? tex.GetScreenRect() : screen;
+			if (tex != null && tex.enabled && tex.color.a > 0.01f && r.xMax > 0f && r.xMin < screen.xMax && r.yMax > 0f && r.yMin < screen.yMax)
 			{
-				Rect r = tex.GetScreenRect();
-				Console.WriteLine("  texture " + go.name + " at " + Mathf.RoundToInt(r.x) + "," + Mathf.RoundToInt(r.y) + " size " + Mathf.RoundToInt(r.width) + "x" + Mathf.RoundToInt(r.height));
+				Console.WriteLine("  texture " + Path2(go.transform) + " at " + Mathf.RoundToInt(r.x) + "," + Mathf.RoundToInt(r.y) + " size " + Mathf.RoundToInt(r.width) + "x" + Mathf.RoundToInt(r.height));
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using MissionFormat;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,29 @@ public abstract class Fresh : IDisposable
 		Application.persistentDataPath = DataPath;
 		Engine.Reset();
 		Engine.Output = line => { };
+	}
+
+	/// <summary>Runs start program commands (wait, tap, ...).</summary>
+	protected static void Play(params string[] commands)
+	{
+		foreach (string command in commands)
+			Program.Run(command);
+	}
+
+	/// <summary>Taps the middle of a GUITexture.</summary>
+	protected static void Tap(GUITexture area)
+	{
+		Rect r = area.GetScreenRect();
+		Play(FormattableString.Invariant($"tap {r.center.x} {r.center.y}"), "wait 0.2");
+	}
+
+	/// <summary>The info block of a mission file.</summary>
+	protected static InfoBlock Info(int car, int mission)
+	{
+		Mission m = new GameObject("reader").AddComponent<Mission>();
+		m.ReadFromFile(((TextAsset)Resources.Load("Missions/Car" + car + "/Mission" + mission)).text);
+		UnityEngine.Object.DestroyImmediate(m.gameObject);
+		return m.Info;
 	}
 
 	public void Dispose()

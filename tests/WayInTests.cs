@@ -10,19 +10,6 @@ public class WayInTests : Fresh
 		Game.Register();
 	}
 
-	static void Play(params string[] commands)
-	{
-		foreach (string command in commands)
-			Program.Run(command);
-	}
-
-	static InfoBlock Info(int car, int mission)
-	{
-		Mission m = new GameObject("reader").AddComponent<Mission>();
-		m.ReadFromFile(((TextAsset)Resources.Load("Missions/Car" + car + "/Mission" + mission)).text);
-		return m.Info;
-	}
-
 	[Fact]
 	public void FirstRunWritesTheDefaultsAndAsksForThePolicy()
 	{
@@ -35,13 +22,15 @@ public class WayInTests : Fresh
 	}
 
 	[Fact]
-	public void WithPolicyAndTutorialDoneTheSplashGoesToTheMenuLoader()
+	public void WithPolicyAndTutorialDoneTheSplashGoesThroughTheLoaderToTheMenu()
 	{
 		PlayerPrefs.SetInt("sys_policy_ok", 1);
 		PlayerPrefs.SetInt("sys_tut_ok", 1);
+		System.Collections.Generic.List<string> loaded = new System.Collections.Generic.List<string>();
+		Engine.Output = line => { if (line.StartsWith("[scene]")) loaded.Add(line); };
 		Engine.LoadNow(0);
-		Play("wait 10");
-		Assert.Equal("loader_s", Application.loadedLevelName);
+		Play("wait 13");
+		Assert.Equal(new[] { "[scene] splash", "[scene] loader_s", "[scene] menu" }, loaded);
 	}
 
 	[Fact]

@@ -16,6 +16,8 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 30f;
 		/// <summary>Where Debug lines, OpenURL and Quit are reported.</summary>
 		public static Action<string> Output = Console.WriteLine;
+		/// <summary>The project's script execution order: scripts with a lower number run first (default 0).</summary>
+		public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
 		internal static bool buildingAsset;
 		static readonly List<GameObject> objects = new List<GameObject>();
@@ -211,7 +213,8 @@ namespace UnityEngine
 					foreach (Component c in go.components)
 						if (c is MonoBehaviour && ((MonoBehaviour)c).enabled && ((MonoBehaviour)c).awoken && !c.destroyed)
 							list.Add((MonoBehaviour)c);
-			return list;
+			int order;
+			return list.OrderBy(mb => ExecutionOrder.TryGetValue(mb.GetType(), out order) ? order : 0).ToList();
 		}
 
 		static void CallStarts()

@@ -1,0 +1,142 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The main menu as the start program builds it, driven by taps.</summary>
+public class MenuTests : Fresh
+{
+	MenuController menu;
+
+	public MenuTests()
+	{
+		Game.Register();
+	}
+
+	void OpenMenu()
+	{
+		Play("load loader_m", "wait 3");
+		Assert.Equal("menu", Application.loadedLevelName);
+		menu = Object.FindObjectOfType<MenuController>();
+	}
+
+	static void SaveRanks(int car, int missions, int rank)
+	{
+		for (int mission = 0; mission < missions; mission++)
+			gReg.SaveMission(Info(car, mission).SvHash, rank, 40f);
+		gReg.SaveAchievement(Info(car, 1).AvHash);
+	}
+
+	[Fact]
+	public void SettingsAreStoredOnBackAndTheMenuMusicFades()
+	{
+		gSys.Settings.MusicMenu = true;
+		gSys.Settings.Quality = QualityStage.Medium;
+		OpenMenu();
+		AudioSource music = GameObject.Find("menu_music").audio;
+		Play("wait 3");
+		Assert.True(music.isPlaying);
+		Assert.Equal(1f, music.volume);
+
+		Tap(menu.MenuMain.Settings.Area);
+		Play("wait 2");
+		Tap(menu.MenuSettings.MusicMenu.Fields[0].Positive);
+		Tap(menu.MenuSettings.Steering.Fields[3].Negative);
+		Assert.True(gSys.Settings.MusicMenu);
+		Tap(menu.MenuSettings.Back.Area);
+		Assert.False(gSys.Settings.MusicMenu);
+		Assert.Equal(2, gSys.Settings.Steering);
+		Play("wait 3");
+		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.False(music.isPlaying);
+		Assert.Equal(0f, music.volume);
+	}
+
+	[Fact]
+	public void AChangedQualityReloadsTheMenu()
+	{
+		gSys.Settings.Quality = QualityStage.Medium;
+		OpenMenu();
+		Tap(menu.MenuMain.Settings.Area);
+		Play("wait 2");
+		Tap(menu.MenuSettings.Quality.Fields[3].Negative);
+		Tap(menu.MenuSettings.Back.Area);
+		Assert.Equal(QualityStage.High, gSys.Settings.Quality);
+		Assert.Equal("loader_m", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ALockedCarShowsItsConditionsAndNoEnterUntilTheyHold()
+	{
+		OpenMenu();
+		Tap(menu.MenuMain.Start.Area);
+		Tap(menu.MenuCarSelect.Next.Area);
+		Assert.Equal(2, menu.MenuCarSelect.UnlockInfo.Length);
+		Assert.False(menu.MenuCarSelect.Enter.Visible);
+		Assert.True(menu.MenuCarSelect.Lock.Visible);
+		Tap(menu.MenuCarSelect.Lock.Area);
+		Assert.False(menu.MenuMissionSelect.active);
+
+		SaveRanks(0, 4, 9);
+		OpenMenu();
+		Tap(menu.MenuMain.Start.Area);
+		Tap(menu.MenuCarSelect.Next.Area);
+		Assert.Empty(menu.MenuCarSelect.UnlockInfo);
+		Assert.True(menu.MenuCarSelect.Enter.Visible);
+		Tap(menu.MenuCarSelect.Enter.Area);
+		Assert.True(menu.MenuMissionSelect.active);
+		Assert.Equal((int)CarName.Intake, gSys.LoadInfo.Car);
+	}
+
+	[Fact]
+	public void AMissionCardOpensTheDialogAndOkLoadsThatMission()
+	{
+		OpenMenu();
+		Tap(menu.MenuMain.Start.Area);
+		Tap(menu.MenuCarSelect.Enter.Area);
+		Play("wait 2");
+		MenuMissionButton card = Object.FindObjectsOfType<MenuMissionButton>().First(b => b.refMissionNum == 3);
+		Tap(card.myBase);
+		Assert.Equal(0, gSys.LoadInfo.Car);
+		Assert.Equal(2, gSys.LoadInfo.Mission);
+		Assert.Equal(Themes.Valley, gSys.LoadInfo.Theme);
+		Assert.Contains(Info(0, 2).SvHash, gSys.LoadInfo.MissionDef);
+
+		Play("wait 2");
+		Tap(menu.MissionDisplay.Dialog.buttonCancel);
+		Assert.True(menu.MenuMissionSelect.active);
+		Assert.Equal("", gSys.LoadInfo.MissionDef);
+		Play("wait 2");
+		Tap(Object.FindObjectsOfType<MenuMissionButton>().First(b => b.refMissionNum == 3).myBase);
+		Play("wait 2");
+		Tap(menu.MissionDisplay.Dialog.buttonOk);
+		Assert.Equal("loader_w", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void MissionPagesWrapRound()
+	{
+		SaveRanks(1, 6, 9);
+		OpenMenu();
+		Tap(menu.MenuMain.Start.Area);
+		Tap(menu.MenuCarSelect.Previous.Area);
+		Play("wait 1");
+		Tap(menu.MenuCarSelect.Previous.Area);
+		Play("wait 1");
+		Tap(menu.MenuCarSelect.Enter.Area);
+		Assert.Equal((int)CarName.Bullet, gSys.LoadInfo.Car);
+
+		Play("wait 2");
+		Assert.Equal(Enumerable.Range(1, 6), OnScreenCards());
+		Tap(menu.MenuMissionSelect.Previous.Area);
+		Play("wait 2");
+		Assert.Equal(Enumerable.Range(7, 6), OnScreenCards());
+		Tap(menu.MenuMissionSelect.Next.Area);
+		Play("wait 2");
+		Assert.Equal(Enumerable.Range(1, 6), OnScreenCards());
+	}
+
+	static int[] OnScreenCards()
+	{
+		return Object.FindObjectsOfType<MenuMissionButton>().Where(b => b.myBase && b.myBase.enabled).Select(b => b.refMissionNum).OrderBy(n => n).ToArray();
+	}
+}
