@@ -3,7 +3,7 @@
 using System.Linq;
 using UnityEngine;
 
-public static class Game
+public static partial class Game
 {
 	public static string StatsUrl = "";
 	public static string AdsUrl = "";
@@ -19,6 +19,7 @@ public static class Game
 			Engine.AddScene(loader, Loader);
 		Engine.AddScene("tutorial", Tutorial);
 		Engine.AddScene("menu", Menu);
+		RegisterWorld();
 		foreach (CarName car in System.Enum.GetValues(typeof(CarName)))
 		{
 			string name = car.ToString();
