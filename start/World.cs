@@ -203,6 +203,7 @@ public static partial class Game
 		sound.Blend.Clip = Resources.Load<AudioClip>("Sounds/engine_blend");
 		sound.StartEngine.Clip = Resources.Load<AudioClip>("Sounds/engine_start");
 		sound.StopEngine.Clip = Resources.Load<AudioClip>("Sounds/engine_stop");
+		sound.Brake.Clip = Resources.Load<AudioClip>("Sounds/brake");
 		foreach (VehicleSound.DataSimple contact in new[] { sound.CrashFast, sound.CrashAverage, sound.CrashSlow, sound.HitPlastic, sound.Scrape })
 			contact.Clip = Resources.Load<AudioClip>("Sounds/contact");
 		sound.Blinker.On.Clip = Resources.Load<AudioClip>("Sounds/blinker_on");
@@ -245,10 +246,14 @@ public static partial class Game
 		control.BlinkerLeft = Mesh(Child("light_blink_left", trailer.transform, new Vector3(-0.8f, 0.7f, -2.4f)), "trailer_light_blink");
 		control.BlinkerRight = Mesh(Child("light_blink_right", trailer.transform, new Vector3(0.8f, 0.7f, -2.4f)), "trailer_light_blink");
 		control.Reverse = Mesh(Child("light_reverse", trailer.transform, new Vector3(0f, 0.5f, -2.4f)), "trailer_light_reverse");
+		control.Shadow.ShadowMesh = Mesh(Child("shadow", trailer.transform, Vector3.zero), "trailer_shadow");
+		control.Shadow.source = trailer.transform;
+		control.SfxRolling.Source = Sound(trailer, "trailer_rolling");
+		control.SfxBrake.Source = Sound(trailer, "trailer_brake");
 		control.SfxLink = Sound(trailer, "trailer_link");
 		control.SfxUnlink = Sound(trailer, "trailer_unlink");
 		control.SfxContact = Sound(trailer, "trailer_contact");
-		trailer.GetComponent<VPVehicleController>().axles = new VPAxle[0];
+		trailer.GetComponent<VPVehicleController>().axles = new[] { new VPAxle { leftWheel = Wheel("wheel_L", trailer.transform, new Vector3(-0.8f, 0.33f, -1f)), rightWheel = Wheel("wheel_R", trailer.transform, new Vector3(0.8f, 0.33f, -1f)) } };
 		return zone;
 	}
 

@@ -55,6 +55,10 @@ public class ZoneControl : MonoBehaviour
     {
         gpc = FindObjectOfType<GamePlayControl>();
         guide = FindObjectOfType<NaviGuide>();
+
+        // a pick-up zone brings its trailer along: from here on it stands on its own
+        foreach (TrailerControl trailer in GetComponentsInChildren<TrailerControl>())
+            trailer.transform.parent = null;
     }
 
     void Update()
