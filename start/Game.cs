@@ -13,6 +13,8 @@ public static partial class Game
 		// script execution order: the click manager first, then the setting rows that read it, then the menu controls
 		Engine.ExecutionOrder[typeof(UiClickManager)] = -100;
 		Engine.ExecutionOrder[typeof(MenuSettingsButton)] = -50;
+		// layer collision matrix: a hit obstacle (moved to Ignore Raycast) no longer collides with the cars
+		Physics.IgnoreLayerCollision(0, 2);
 		Engine.AddScene("splash", Splash);
 		Engine.AddScene("policy", Policy);
 		foreach (string loader in new[] { "loader_t", "loader_s", "loader_m", "loader_w" })

@@ -32,7 +32,7 @@ public static partial class Game
 		Engine.AddPrefab("Effects/vehicleStarter", Starter);
 		Engine.AddPrefab("Effects/volumeFx", () => new GameObject("volumeFx"));
 		Engine.AddPrefab("Effects/exhaustFx", () => { GameObject fx = new GameObject("exhaustFx"); fx.AddComponent<ParticleSystem>(); return fx; });
-		foreach (string sound in new[] { "sound_timer_start", "sound_timer_failed", "sound_timer_success" })
+		foreach (string sound in new[] { "sound_timer_start", "sound_timer_failed", "sound_timer_success", "sound_achive_failed" })
 		{
 			string s = sound;
 			Engine.AddPrefab("Effects/" + s, () => { GameObject go = new GameObject(s); Sound(go, s).Play(); go.AddComponent<SelfDestroy>(); return go; });

@@ -251,6 +251,14 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
 		static readonly HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+		static readonly HashSet<int> ignoredLayers = new HashSet<int>();
+
+		/// <summary>The project's layer collision matrix: colliders on these two layers pass through each other.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			foreach (int pair in new[] { layer1 * 32 + layer2, layer2 * 32 + layer1 })
+				if (ignore) ignoredLayers.Add(pair); else ignoredLayers.Remove(pair);
+		}
 
 		static IEnumerable<Collider> Active()
 		{
@@ -445,7 +453,7 @@ namespace UnityEngine
 			foreach (Collider mine in own)
 				foreach (Collider other in colliders)
 				{
-					if (other.attachedRigidbody == rb || mine.isTrigger || other.isTrigger)
+					if (other.attachedRigidbody == rb || mine.isTrigger || other.isTrigger || ignoredLayers.Contains(mine.gameObject.layer * 32 + other.gameObject.layer))
 						continue;
 					var pair = new KeyValuePair<Collider, Collider>(mine, other);
 					Vector3 normal;

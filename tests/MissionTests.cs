@@ -1,0 +1,122 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Missions played in the world scene as the start program builds it, driven by keys.</summary>
+public class MissionTests : Fresh
+{
+	GamePlayControl gpc;
+
+	public MissionTests()
+	{
+		Game.Register();
+	}
+
+	void StartMission(int car, int mission)
+	{
+		gSys.LoadInfo.Car = car;
+		gSys.LoadInfo.Mission = mission;
+		gSys.LoadInfo.Theme = Themes.Valley;
+		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car" + car + "/Mission" + mission)).text;
+		Play("load loader_w", "wait 2");
+		gpc = Object.FindObjectOfType<GamePlayControl>();
+		Play("key I 0", "wait 3");
+		Assert.True(gpc.missionStarted);
+	}
+
+	/// <summary>Drives along the heading (reverse: backwards) and brakes to stand with the point of the car at along-distance target.</summary>
+	void DriveTo(Transform point, float target, bool reverse = false)
+	{
+		Play(reverse ? "key Y 0" : "key A 0");
+		float sign = reverse ? -1f : 1f;
+		Input.SetKey(KeyCode.UpArrow, true);
+		for (int i = 0; i < 900 && (target - point.position.z) * sign > 0.05f; i++)
+		{
+			float v = gpc.pInfo.Data.Velo, left = (target - point.position.z) * sign;
+			bool brake = left < v * v / 30f + v * 0.1f;
+			Input.SetKey(KeyCode.UpArrow, !brake && v < 8f);
+			Input.SetKey(KeyCode.DownArrow, brake);
+			Engine.Frame();
+		}
+		Input.SetKey(KeyCode.UpArrow, false);
+		Input.SetKey(KeyCode.DownArrow, true);
+		Play("wait 1");
+		Input.SetKey(KeyCode.DownArrow, false);
+	}
+
+	[Fact]
+	public void AStraightMissionIsClearedByStoppingInTheZone()
+	{
+		StartMission(0, 0);
+		DriveTo(gpc.pTrans, -35f);
+		Play("wait 2");
+		Assert.True(gpc.missionDone);
+		Assert.Equal(0, gpc.zonesUndone);
+		Assert.Equal(3, gpc.lifeCurrent);
+		Assert.InRange(gpc.rank, 1, 9);
+	}
+
+	[Fact]
+	public void HittingAConeCostsALife()
+	{
+		StartMission(0, 1);
+		Play("key UpArrow 1", "key LeftArrow 0.2", "key UpArrow 0.3", "key RightArrow 0.2", "key UpArrow 1", "wait 2");
+		Assert.Equal(2, gpc.lifeCurrent);
+		Assert.False(gpc.missionDone);
+	}
+
+	[Fact]
+	public void RunningOutOfTimeFailsTheMission()
+	{
+		StartMission(0, 0);
+		gpc.timeTotal = Time.timeSinceLevelLoad - gpc.timeStarted + 2f;
+		Play("wait 1");
+		Assert.False(gpc.missionDone);
+		Play("wait 2");
+		Assert.True(gpc.missionDone);
+		Assert.Equal(1, gpc.zonesUndone);
+	}
+
+	[Fact]
+	public void BackingUpToTheTrailerHitchesItAndClearsThePickup()
+	{
+		StartMission(0, 3);
+		DriveTo(gpc.pTrans.FindChild("link"), -64f, true);
+		Play("wait 1");
+		Assert.True(gpc.pInfo.trailer.mounted);
+		Assert.Equal(1, gpc.zoneCurrentId);
+		Play("key A 0", "key UpArrow 2");
+		Assert.True(gpc.pInfo.trailer.transform.position.z > -60f);
+	}
+
+	[Fact]
+	public void ReversingFailsTheOnlyForwardTask()
+	{
+		StartMission(0, 1);
+		Assert.Equal(OptionalTask.TypeCollection.OnlyForward, gpc.optional.Type);
+		Play("key Y 0", "key UpArrow 3", "wait 1");
+		Assert.Equal(OptionalTask.States.Failed, gpc.optional.Status);
+	}
+
+	[Fact]
+	public void TheRankFollowsZonesTimeAndLives()
+	{
+		StartMission(0, 0);
+		DriveTo(gpc.pTrans, -35f);
+		Play("wait 2");
+		int best = gpc.rank;
+		gpc.zonesRating = 0f;
+		gpc.lifeCurrent = 1;
+		Assert.True(gpc.getRating() < best);
+	}
+
+	[Fact]
+	public void ASectorTimerRatesTheTimeBetweenBestAndTotal()
+	{
+		StartMission(0, 2);
+		gpc.createNewSectorTimerField(20, 10);
+		Play("wait 15");
+		gpc.StopSectorTimerField();
+		Assert.InRange(gpc.sectorTimers[0].rating, 4.5f, 5.5f);
+		Assert.False(gpc.sectorTimers[0].failed);
+	}
+}
