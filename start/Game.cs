@@ -22,6 +22,7 @@ public static partial class Game
 		Engine.AddScene("tutorial", Tutorial);
 		Engine.AddScene("menu", Menu);
 		RegisterWorld();
+		RegisterEndMenus();
 		foreach (CarName car in System.Enum.GetValues(typeof(CarName)))
 		{
 			string name = car.ToString();

@@ -101,6 +101,7 @@ public static partial class Game
 
 		Hud();
 		Navi();
+		Text("mission_stats", new Vector3(0.01f, 0.3f, 1f), TextAnchor.UpperLeft).gameObject.AddComponent<DisplayMissionStats>();
 		UnityEngine.Object.Instantiate(Resources.Load("Effects/vehicleStarter")).name = "vehicleStarter";
 	}
 
@@ -284,13 +285,14 @@ public static partial class Game
 	// the engine starter button: tap it (or key I) to start the engine
 	static GameObject Starter()
 	{
-		VehicleStarterButton starter = Ui<VehicleStarterButton>("vehicleStarter", new Vector3(0.5f, 0.5f, 0f));
+		VehicleStarterButton starter = Ui<VehicleStarterButton>("vehicleStarter", Vector3.zero);
 		Rect inset = new Rect(-80f, -80f, 160f, 160f);
-		Texture("base", Vector3.zero, inset, starter.transform);
-		Texture("icon", Vector3.forward, inset, starter.transform);
-		Texture("iconDone", Vector3.forward, inset, starter.transform).enabled = false;
+		Vector3 middle = new Vector3(0.5f, 0.5f, 1f);
+		Texture("base", middle, inset, starter.transform);
+		Texture("icon", middle + Vector3.forward, inset, starter.transform);
+		Texture("iconDone", middle + Vector3.forward, inset, starter.transform).enabled = false;
 		for (int i = 0; i < 10; i++)
-			Texture("circle_" + i, Vector3.forward, inset, starter.transform).enabled = false;
+			Texture("circle_" + i, middle + Vector3.forward, inset, starter.transform).enabled = false;
 		return starter.gameObject;
 	}
 }

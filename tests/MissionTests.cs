@@ -2,47 +2,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Missions played in the world scene as the start program builds it, driven by keys.</summary>
-public class MissionTests : Fresh
+public class MissionTests : MissionBase
 {
-	GamePlayControl gpc;
-
-	public MissionTests()
-	{
-		Game.Register();
-	}
-
-	void StartMission(int car, int mission)
-	{
-		gSys.LoadInfo.Car = car;
-		gSys.LoadInfo.Mission = mission;
-		gSys.LoadInfo.Theme = Themes.Valley;
-		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car" + car + "/Mission" + mission)).text;
-		Play("load loader_w", "wait 2");
-		gpc = Object.FindObjectOfType<GamePlayControl>();
-		Play("key I 0", "wait 3");
-		Assert.True(gpc.missionStarted);
-	}
-
-	/// <summary>Drives along the heading (reverse: backwards) and brakes to stand with the point of the car at along-distance target.</summary>
-	void DriveTo(Transform point, float target, bool reverse = false)
-	{
-		Play(reverse ? "key Y 0" : "key A 0");
-		float sign = reverse ? -1f : 1f;
-		Input.SetKey(KeyCode.UpArrow, true);
-		for (int i = 0; i < 900 && (target - point.position.z) * sign > 0.05f; i++)
-		{
-			float v = gpc.pInfo.Data.Velo, left = (target - point.position.z) * sign;
-			bool brake = left < v * v / 30f + v * 0.1f;
-			Input.SetKey(KeyCode.UpArrow, !brake && v < 8f);
-			Input.SetKey(KeyCode.DownArrow, brake);
-			Engine.Frame();
-		}
-		Input.SetKey(KeyCode.UpArrow, false);
-		Input.SetKey(KeyCode.DownArrow, true);
-		Play("wait 1");
-		Input.SetKey(KeyCode.DownArrow, false);
-	}
-
 	[Fact]
 	public void AStraightMissionIsClearedByStoppingInTheZone()
 	{

@@ -69,7 +69,7 @@ public static class gReg
 		get{
 			if(nativeMissionsAvailable.Length < 1 || (nativeMissionsAvailable.Length > 0 && nativeMissionsAvailable[0] < 1))
 			{
-				nativeMissionsAvailable = new int[numberOfCars];
+				nativeMissionsAvailable = new int[NumberOfCars];
 				for(int i=0, n=nativeMissionsAvailable.Length; i<n; i++)
 				{
 					object[] tmp = Resources.LoadAll("Missions/Car"+i,typeof(TextAsset));
