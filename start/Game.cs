@@ -13,8 +13,13 @@ public static partial class Game
 		// script execution order: the click manager first, then the setting rows that read it, then the menu controls
 		Engine.ExecutionOrder[typeof(UiClickManager)] = -100;
 		Engine.ExecutionOrder[typeof(MenuSettingsButton)] = -50;
-		// layer collision matrix: a hit obstacle (moved to Ignore Raycast) no longer collides with the cars
-		Physics.IgnoreLayerCollision(0, 2);
+		// the project's layers: 8 the roads and ground, 9 the player's chassis, 10 the chassis of the other cars;
+		// a hit obstacle (moved to Ignore Raycast) no longer collides with the cars
+		Engine.NameLayer(8, "Road");
+		Engine.NameLayer(9, "chassie");
+		Engine.NameLayer(10, "NpcChassie");
+		foreach (int layer in new[] { 0, 9, 10 })
+			Physics.IgnoreLayerCollision(layer, 2);
 		Engine.AddScene("splash", Splash);
 		Engine.AddScene("policy", Policy);
 		foreach (string loader in new[] { "loader_t", "loader_s", "loader_m", "loader_w" })
@@ -23,6 +28,7 @@ public static partial class Game
 		Engine.AddScene("menu", Menu);
 		RegisterWorld();
 		RegisterEndMenus();
+		RegisterTraffic();
 		foreach (CarName car in System.Enum.GetValues(typeof(CarName)))
 		{
 			string name = car.ToString();
@@ -339,8 +345,10 @@ public static partial class Game
 		MenuMissionButton card = Template<MenuMissionButton>("mission_card", new Vector2(240f, 180f), Circles().Concat(new[] { "aDone", "aUndone" }).ToArray(), new[] { "number", "points", "rating_prefix", "rating_sign" });
 		card.Slow = card.Medium = card.Fast = Linear;
 		card.transform.position = new Vector3(0.5f, -1f, 0f);
-		Template<MenuMissionDialog>("mission_dialog", new Vector2(640f, 320f), Circles().Concat(new[] { "icon_achie", "icon_achie_done", "icon_timer", "icon_trailer", "icon_record" }).ToArray(),
-			new[] { "number", "txRecord", "txStart", "txCancel", "rating_prefix", "rating_sign" }).flyCurve = Linear;
+		MenuMissionDialog dialog = Template<MenuMissionDialog>("mission_dialog", new Vector2(640f, 320f), Circles().Concat(new[] { "icon_achie", "icon_achie_done", "icon_timer", "icon_trailer", "icon_record" }).ToArray(),
+			new[] { "number", "txRecord", "txStart", "txCancel", "rating_prefix", "rating_sign" });
+		dialog.flyCurve = Linear;
+		dialog.transform.position = new Vector3(1.25f, 0.5f, 1f);
 		Template<MenuUnlockInfo>("unlock_info", new Vector2(600f, 40f), new[] { "status_pos", "status_neg" }, new[] { "msg" }).flyCurve = Linear;
 
 		Text("version", new Vector3(0.5f, 0.02f, 1f), TextAnchor.LowerCenter).gameObject.AddComponent<UiShwubble>();

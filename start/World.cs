@@ -101,6 +101,7 @@ public static partial class Game
 
 		Hud();
 		Navi();
+		Traffic();
 		Text("mission_stats", new Vector3(0.01f, 0.3f, 1f), TextAnchor.UpperLeft).gameObject.AddComponent<DisplayMissionStats>();
 		UnityEngine.Object.Instantiate(Resources.Load("Effects/vehicleStarter")).name = "vehicleStarter";
 	}
@@ -181,6 +182,7 @@ public static partial class Game
 		Mesh(Child("Body", car.transform, Vector3.zero), "car_" + name);
 		GameObject chassis = Child("chassis", car.transform, Vector3.zero);
 		chassis.tag = "ChassisTag";
+		chassis.layer = 9;
 		Box(chassis, new Vector3(0f, 0.85f, 0f), new Vector3(1.8f, 0.9f, 4.2f));
 		Child("camDefault", car.transform, new Vector3(0f, 0.8f, 0f));
 		Child("camFront", car.transform, new Vector3(0f, 1.2f, 1.6f));

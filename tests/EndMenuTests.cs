@@ -91,4 +91,24 @@ public class EndMenuTests : MissionBase
 		Assert.False(gpc.Paused);
 		Assert.True(pause == null);
 	}
+
+	[Fact]
+	public void NextLoadsTheFollowingMissionAndIsHiddenAfterTheLast()
+	{
+		FinishStraightMission();
+		SuccessMenuControl success = Object.FindObjectOfType<SuccessMenuControl>();
+		Assert.NotEqual(new Vector3(2f, 2f, 0f), success.buttonNext.vIn);
+		Tap(success.buttonNext.graphic);
+		Play("wait 4");
+		Assert.Equal(1, gSys.LoadInfo.Mission);
+		Assert.Equal(Info(0, 1).SvHash, Object.FindObjectOfType<Mission>().Info.SvHash);
+
+		StartMission(0, 5);
+		Object.Destroy(Object.FindObjectOfType<NpcStooge>().gameObject);
+		DriveTo(gpc.pTrans, -20f);
+		Play("wait 2");
+		DriveTo(gpc.pTrans, 10f);
+		Play("wait 8");
+		Assert.Equal(new Vector3(2f, 2f, 0f), Object.FindObjectOfType<SuccessMenuControl>().buttonNext.vIn);
+	}
 }

@@ -34,6 +34,8 @@ namespace UnityEngine
 
 		public static void AddScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 		public static void AddPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; }
+		/// <summary>Names a user layer (8 to 31), as the project's tag and layer settings do.</summary>
+		public static void NameLayer(int layer, string name) { LayerMask.names[layer] = name; }
 		public static IEnumerable<GameObject> Objects { get { return SceneObjects(); } }
 
 		/// <summary>Forgets every object, scene, prefab, coroutine and stored value (for a fresh start).</summary>

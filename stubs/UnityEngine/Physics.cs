@@ -413,9 +413,26 @@ namespace UnityEngine
 				float yaw = speed / wheelbase * Mathf.Tan(steer / steered * Mathf.Deg2Rad) * Mathf.Rad2Deg * dt;
 				t.rotation = Quaternion.AngleAxis(yaw, Vector3.up) * t.rotation;
 			}
+			float fall = rb.velocity.y - Vector3.Dot(rb.velocity, forward) * forward.y;
 			rb.velocity = t.forward * speed;
 			rb.angularVelocity = Vector3.zero;
 			t.position += rb.velocity * dt;
+			// the wheels rest on what is below them: the body falls while none touches and is lifted out when sunk
+			float gap = float.PositiveInfinity;
+			foreach (WheelCollider w in wheels)
+			{
+				RaycastHit hit;
+				if (Cast(w.transform.TransformPoint(w.center), Vector3.down, out hit, 50f, DefaultRaycastLayers, c => c.attachedRigidbody != rb))
+					gap = Mathf.Min(gap, hit.distance - w.radius);
+			}
+			if (gap > 0.01f)
+			{
+				fall += (rb.useGravity ? gravity.y : 0f) * dt;
+				t.position += Vector3.up * Mathf.Max(fall * dt, -gap);
+				rb.velocity += Vector3.up * (fall * dt < -gap ? 0f : fall);
+			}
+			else if (gap < -0.01f)
+				t.position += Vector3.up * -gap;
 			foreach (WheelCollider w in wheels)
 			{
 				w.wheelRpm = speed / (2f * Mathf.PI * Mathf.Max(w.radius, 0.05f)) * 60f;

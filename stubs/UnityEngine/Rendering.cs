@@ -351,7 +351,7 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 
-		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+		internal static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
 		public static int GetMask(params string[] layerNames)

@@ -1,0 +1,81 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The mission NPCs and the world's traffic as the start program builds them.</summary>
+public class NpcTests : MissionBase
+{
+	void RunUntil(System.Func<bool> done, float seconds)
+	{
+		for (float t = 0f; t < seconds && !done(); t += Engine.FrameTime)
+			Engine.Frame();
+	}
+
+	[Fact]
+	public void AScriptedCarStartsWhenThePlayerComesAndParksAtItsLastWaypoint()
+	{
+		StartMission(0, 5);
+		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
+		GameObject car = npc.gameObject;
+		Vector3 start = npc.transform.position;
+		Play("wait 3");
+		Assert.Equal(start, npc.transform.position);
+
+		DriveTo(gpc.pTrans, -52f);
+		RunUntil(() => npc == null, 30f);
+		Assert.True(npc == null);
+		Assert.NotNull(car.GetComponent<NpcStatic>());
+		Assert.True(Vector3.Distance(car.transform.position, new Vector3(-25f, 0f, -30f)) < 3.5f);
+	}
+
+	[Fact]
+	public void HittingAParkedCarSetsOffItsAlarmAndCostsALife()
+	{
+		StartMission(0, 4);
+		NpcStatic right = Object.FindObjectsOfType<NpcStatic>().First(n => n.transform.position.x > 0f);
+		Play("key UpArrow 1.5", "key RightArrow 0.1", "key UpArrow 1.5", "wait 1");
+		Assert.True(right.down);
+		Assert.True(right.AlarmLoop.isPlaying);
+		Assert.Equal(2, gpc.lifeCurrent);
+	}
+
+	[Fact]
+	public void ATrafficCarStopsAtRedAndGoesOnGreen()
+	{
+		StartMission(0, 0);
+		Object.DestroyImmediate(Object.FindObjectOfType<TrafficLightControl>());
+		TrafficLight east = GameObject.Find("light_east").GetComponent<TrafficLight>();
+		east.State = TrafficLight.States.Stop;
+		NpcDefault waiting = null;
+		RunUntil(() => (waiting = Object.FindObjectsOfType<NpcDefault>().FirstOrDefault(n => n.iWaitForLight && n.WpActive && n.WpActive.AssociatedTrafficLight == east && n.myKmh < 1f)) != null, 60f);
+		Assert.NotNull(waiting);
+		Play("wait 5");
+		Assert.InRange(waiting.transform.position.x, 30f, 50f);
+
+		east.State = TrafficLight.States.Go;
+		RunUntil(() => waiting == null || waiting.transform.position.z > 102f, 20f);
+		Assert.True(waiting == null || waiting.transform.position.z > 102f);
+	}
+
+	[Fact]
+	public void TheTrafficCentreKeepsItsCarCount()
+	{
+		StartMission(0, 0);
+		TrafficControlCenter center = Object.FindObjectOfType<TrafficControlCenter>();
+		int most = 0, removed = 0;
+		System.Collections.Generic.HashSet<NpcDefault> seen = new System.Collections.Generic.HashSet<NpcDefault>();
+		for (float t = 0f; t < 60f; t += Engine.FrameTime)
+		{
+			Engine.Frame();
+			NpcDefault[] cars = Object.FindObjectsOfType<NpcDefault>();
+			most = Mathf.Max(most, cars.Length);
+			foreach (NpcDefault car in cars)
+				seen.Add(car);
+		}
+		removed = seen.Count(c => c == null);
+		Assert.Equal(center.allowedCars, most);
+		Assert.True(removed > 0);
+		RunUntil(() => center.activeNpcs == center.allowedCars, 5f);
+		Assert.Equal(center.allowedCars, Object.FindObjectsOfType<NpcDefault>().Length);
+	}
+}
