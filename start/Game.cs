@@ -26,6 +26,7 @@ public static partial class Game
 			Engine.AddScene(loader, Loader);
 		Engine.AddScene("tutorial", Tutorial);
 		Engine.AddScene("menu", Menu);
+		Engine.AddScene("rigs", Rigs);
 		RegisterWorld();
 		RegisterEndMenus();
 		RegisterTraffic();

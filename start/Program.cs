@@ -124,9 +124,11 @@ public static class Program
 			Vector3 p = go.transform.position;
 			Renderer r = go.GetComponent<Renderer>();
 			MeshFilter mf = go.GetComponent<MeshFilter>();
+			ParticleSystem ps = go.GetComponent<ParticleSystem>();
 			Console.WriteLine("[find] " + Path2(go.transform) + " at " + p.x.ToString("F2", CultureInfo.InvariantCulture) + "," + p.y.ToString("F2", CultureInfo.InvariantCulture) + "," + p.z.ToString("F2", CultureInfo.InvariantCulture)
 				+ " y " + go.transform.eulerAngles.y.ToString("F1", CultureInfo.InvariantCulture) + (go.activeInHierarchy ? " active" : " inactive")
-				+ (r != null ? " renderer " + (r.enabled ? "on" : "off") + (mf != null && mf.sharedMesh != null ? " mesh " + mf.sharedMesh.name : "") : ""));
+				+ (r != null ? " renderer " + (r.enabled ? "on" : "off") + (mf != null && mf.sharedMesh != null ? " mesh " + mf.sharedMesh.name : "") : "")
+				+ (ps != null ? " particles " + (ps.enableEmission ? "on" : "off") + " rate " + ps.emissionRate.ToString("F1", CultureInfo.InvariantCulture) + " life " + ps.startLifetime.ToString("F2", CultureInfo.InvariantCulture) : ""));
 		}
 	}
 }

@@ -85,7 +85,8 @@ public static partial class Game
 		new GameObject("_sun").transform.eulerAngles = new Vector3(50f, 30f, 0f);
 		Mesh(new GameObject("arrowMarker"), "arrow");
 
-		GameObject cam = new GameObject("camera");
+		GameObject cam = new GameObject("cam");
+		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		cam.AddComponent<AudioListener>();
 		cam.AddComponent<VehicleCamera>();
@@ -102,6 +103,7 @@ public static partial class Game
 		Hud();
 		Navi();
 		Traffic();
+		WorldEffects(cam.transform);
 		Text("mission_stats", new Vector3(0.01f, 0.3f, 1f), TextAnchor.UpperLeft).gameObject.AddComponent<DisplayMissionStats>();
 		UnityEngine.Object.Instantiate(Resources.Load("Effects/vehicleStarter")).name = "vehicleStarter";
 	}
@@ -162,7 +164,7 @@ public static partial class Game
 		VPWheelCollider wheel = go.AddComponent<VPWheelCollider>();
 		wheel.wheelCollider.radius = 0.33f;
 		GameObject visual = Child("mesh", go.transform, Vector3.zero);
-		Mesh(visual, "wheel");
+		Mesh(visual, "wheel").sharedMaterial.SetFloat("_Intensity", 2f);
 		wheel.wheelTransform = visual.transform;
 		return wheel;
 	}
@@ -179,7 +181,7 @@ public static partial class Game
 			new VPAxle { leftWheel = Wheel("wheel_FL", car.transform, new Vector3(-0.8f, 0.33f, 1.3f)), rightWheel = Wheel("wheel_FR", car.transform, new Vector3(0.8f, 0.33f, 1.3f)), steeringRatio = 1f, driven = true },
 			new VPAxle { leftWheel = Wheel("wheel_RL", car.transform, new Vector3(-0.8f, 0.33f, -1.3f)), rightWheel = Wheel("wheel_RR", car.transform, new Vector3(0.8f, 0.33f, -1.3f)), handbrakeRatio = 1f } };
 		vp.centerOfMass = Child("centerOfMass", car.transform, new Vector3(0f, 0.5f, 0f)).transform;
-		Mesh(Child("Body", car.transform, Vector3.zero), "car_" + name);
+		Mesh(Child("Body", car.transform, Vector3.zero), "car_" + name).sharedMaterial.SetFloat("_Intensity", 1f);
 		GameObject chassis = Child("chassis", car.transform, Vector3.zero);
 		chassis.tag = "ChassisTag";
 		chassis.layer = 9;

@@ -95,6 +95,7 @@ namespace UnityEngine
 		public void SetColor(string property, Color value) { properties[property] = value; }
 		public Color GetColor(string property) { object v; return properties.TryGetValue(property, out v) && v is Color ? (Color)v : Color.white; }
 		public void SetFloat(string property, float value) { properties[property] = value; }
+		public float GetFloat(string property) { object v; return properties.TryGetValue(property, out v) && v is float ? (float)v : 0f; }
 		public void SetTexture(string property, Texture value) { properties[property] = value; }
 		public Texture GetTexture(string property) { object v; return properties.TryGetValue(property, out v) ? v as Texture : null; }
 		/// <summary>True for the properties the material has been given (its shader's, as the host sets them up).</summary>
