@@ -56,6 +56,17 @@ public class EffectsTests : MissionBase
 	}
 
 	[Fact]
+	public void TheBorderShowsOnlyNearACornerOfTheWorld()
+	{
+		StartMission(0, 0);
+		Renderer border = GameObject.Find("border").renderer;
+		Assert.False(border.enabled);
+		gpc.pTrans.position = new Vector3(40f, 0f, -85f);
+		Play("wait 0.2");
+		Assert.True(border.enabled);
+	}
+
+	[Fact]
 	public void TestMiscWorksOutTheRankTimesOnAnyKey()
 	{
 		Play("load rigs", "wait 0.5");
