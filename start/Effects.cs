@@ -60,6 +60,7 @@ public static partial class Game
 		foreach (Vector3 at in new[] { new Vector3(0.5f, 0.05f, -48f), new Vector3(-0.6f, 0.05f, -44f), new Vector3(0.2f, 0.05f, -40.5f) })
 		{
 			GameObject piece = Child("litter_" + n, null, at);
+			piece.layer = 2; // stirred by the cars' motion, never hit by them
 			Mesh(piece, "litter");
 			Box(piece, Vector3.zero, new Vector3(0.2f, 0.02f, 0.3f));
 			piece.AddComponent<SuperGarbageElement>().Type = (SuperGarbageElement.SuperGarbageTypes)(n++ % 2);

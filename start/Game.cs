@@ -7,6 +7,8 @@ public static partial class Game
 {
 	public static string StatsUrl = "";
 	public static string AdsUrl = "";
+	/// <summary>The mission file the next world scene opens in edit mode (the designer's `load NAME edit FILE`).</summary>
+	public static string EditFile;
 
 	public static void Register()
 	{
@@ -267,7 +269,7 @@ public static partial class Game
 		main.LookPos = new Vector3(0f, 0.5f, 0f);
 		wsSuperAd ad = new GameObject("superAd").AddComponent<wsSuperAd>();
 		ad.ca = AdsUrl;
-		ad.caa = AdsUrl + "/";
+		ad.caa = AdsUrl.Substring(0, AdsUrl.LastIndexOf('/') + 1);
 		ad.ReferenceField = main.More.transform.FindChild("base").guiTexture;
 		main.adf = ad;
 

@@ -79,8 +79,12 @@ public static class Program
 				Show();
 				break;
 			case "load":
+				Game.EditFile = w.Length > 3 && w[2] == "edit" ? Path.GetFullPath(w[3]) : null;
 				Application.LoadLevel(w[1]);
 				Engine.Frame();
+				break;
+			case "save":
+				UnityEngine.Object.FindObjectOfType<Mission>().Save();
 				break;
 			case "find":
 				Find(w.Length > 1 ? w[1] : "");

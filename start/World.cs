@@ -97,6 +97,14 @@ public static partial class Game
 		gpc.Inid = "interstitial-default";
 		gpc.Vaid = "interstitial-video";
 		Mission mission = new GameObject("Mission").AddComponent<Mission>();
+		if (EditFile != null)
+		{
+			gpc.EditMode = true;
+			gpc.EditModeCar = gSys.LoadInfo.Car;
+			mission.File = new TextAsset(System.IO.File.ReadAllText(EditFile));
+			mission.FilePath = EditFile;
+			EditFile = null;
+		}
 		foreach (string node in new[] { "Hints", "NpcsDynamic", "NpcsParking", "Obstacles", "Zones" })
 			Child(node, mission.transform, Vector3.zero);
 

@@ -242,6 +242,8 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		internal string content = "";
+		public TextAsset() { }
+		public TextAsset(string text) { content = text; }
 		public string text { get { return content; } }
 	}
 
