@@ -42,6 +42,35 @@ public class ZoneTests : Fresh
 		}
 	}
 
+	/// <summary>A pass by the zone: closing in from 3 m to the closest distance, then moving away again.</summary>
+	void Pass(ZoneControl zone, float closest)
+	{
+		for (float d = 3f; d > closest; d -= 0.3f)
+			Run(zone, Engine.FrameTime, d, 0f, 30f);
+		Run(zone, Engine.FrameTime, closest, 0f, 30f);
+		for (float d = closest + 0.3f; d < 3f; d += 0.3f)
+			Run(zone, Engine.FrameTime, d, 0f, 30f);
+	}
+
+	[Fact]
+	public void DriveThruRatesTheClosestPointOfThePass()
+	{
+		ZoneControl wide = Zone(0, ZoneTypes.DriveThru);
+		Pass(wide, 2.5f);
+		Assert.NotEqual(ZoneControl.States.Cleared, wide.state);
+		Pass(wide, 2.05f);
+		Assert.Equal(ZoneControl.States.Cleared, wide.state);
+		Assert.Equal(0.3f, wide.rating, 1);
+
+		ZoneControl centre = Zone(1, ZoneTypes.DriveThru);
+		for (float d = 2f; d > 0f; d -= 0.3f)
+			Run(centre, Engine.FrameTime, d, 0f, 30f);
+		Assert.NotEqual(ZoneControl.States.Cleared, centre.state);
+		Run(centre, Engine.FrameTime, 0.3f, 0f, 30f);
+		Assert.Equal(ZoneControl.States.Cleared, centre.state);
+		Assert.Equal(10f, centre.rating, 1);
+	}
+
 	[Fact]
 	public void ParkingZoneClearsOnlyWhenTheCarStandsInsideTheRange()
 	{
@@ -72,10 +101,9 @@ public class ZoneTests : Fresh
 		Run(second, 0.2f, 0.5f, 0f, 30f);
 		Assert.Equal(ZoneControl.States.Waiting, second.state);
 
-		Run(first, 0.2f, 0.35f, 170f, 30f);
+		Pass(first, 0.35f);
 		Assert.Equal(ZoneControl.States.Cleared, first.state);
-		Assert.Equal(10f, first.rating, 1);
-		Run(second, 0.2f, 0.5f, 0f, 30f);
+		Pass(second, 0.5f);
 		Assert.Equal(ZoneControl.States.Cleared, second.state);
 		Assert.Equal(2, gpc.zoneCurrentId);
 	}
@@ -102,12 +130,12 @@ public class ZoneTests : Fresh
 		ZoneControl start = Zone(0, ZoneTypes.DriveThru, ZoneControl.SectionTimeTypes.Start);
 		ZoneControl stop = Zone(1, ZoneTypes.DriveThru, ZoneControl.SectionTimeTypes.Stop);
 
-		Run(start, 0.1f, 0.5f, 0f, 20f);
+		Pass(start, 0.5f);
 		Assert.Single(gpc.sectorTimers);
 		Assert.True(gpc.sectorTimers[0].enabled);
 		Assert.Equal(30f, gpc.sectorTimers[0].total);
 
-		Run(stop, 0.1f, 0.5f, 0f, 20f);
+		Pass(stop, 0.5f);
 		Assert.False(gpc.sectorTimers[0].enabled);
 	}
 

@@ -49,6 +49,7 @@ public class ZoneControl : MonoBehaviour
     private GamePlayControl gpc;
     private NaviGuide guide;
     private float heldSince = -1f;
+    private float closest = 1000f;
     private bool guiding;
 
     void Start()
@@ -67,17 +68,19 @@ public class ZoneControl : MonoBehaviour
             return;
 
         state = States.Active;
+        closest = Mathf.Min(closest, distance);
 
         Range distRange = Type == ZoneTypes.DriveThru ? gReg.PrecisionPassing : Type == ZoneTypes.Pickup ? gReg.PrecisionParkingPickup : TrailerOnly ? gReg.PrecisionParkingTrailer : gReg.PrecisionParking;
         Range angleRange = TrailerOnly ? gReg.PrecisionAngelTrailer : gReg.PrecisionAngel;
         bool inRange = distance <= distRange.Max && (Type == ZoneTypes.DriveThru || angle <= angleRange.Max);
 
-        ratingForDisplay = Type == ZoneTypes.DriveThru ? (1f - distRange.Convert01(distance)) * 10f : (1f - (distRange.Convert01(distance) + angleRange.Convert01(angle)) * 0.5f) * 10f;
+        ratingForDisplay = Type == ZoneTypes.DriveThru ? (1f - distRange.Convert01(closest)) * 10f : (1f - (distRange.Convert01(distance) + angleRange.Convert01(angle)) * 0.5f) * 10f;
 
         switch (Type)
         {
             case ZoneTypes.DriveThru:
-                if (inRange)
+                // rated at the closest point of the pass, once the car moves away from it
+                if (closest <= distRange.Max && distance > closest)
                     clear();
                 break;
 
