@@ -26,6 +26,18 @@ public class RecordTests : Fresh
 	}
 
 	[Fact]
+	public void TimesWhoseHundredthsRoundToTenOrAHundredSaveAsValidRecords()
+	{
+		gReg.SaveMission(Saved, 7, 7.9999f);
+		Assert.Equal(799, gReg.ReadMission(Saved, Achieved).t);
+		Assert.Equal("00:07:99", 7.9999f.ToMMSSMS());
+
+		gReg.SaveMission(Saved, 7, 7.1f);
+		Assert.Equal(710, gReg.ReadMission(Saved, Achieved).t);
+		Assert.Equal("00:07:10", 7.1f.ToMMSSMS());
+	}
+
+	[Fact]
 	public void AchievementIsReadOnlyUnderTheKeyItWasSavedWith()
 	{
 		SetAccah(30000);

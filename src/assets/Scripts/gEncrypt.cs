@@ -206,7 +206,7 @@ public static class gEncrypt
 
             string minDisp = Minutes < 1 ? "00" : Minutes < 10 ? "0" + Minutes.ToString() : Minutes.ToString();
             string secDisp = Seconds < 10 ? "0" + Seconds.ToString() : Seconds.ToString();
-            string mSecDisp = MillSeconds < 0.01f ? "00" : MillSeconds < 0.1f ? "0" + Mathf.RoundToInt(MillSeconds * 100).ToString() : Mathf.RoundToInt(MillSeconds * 100).ToString();
+            string mSecDisp = MillSeconds < 0.01f ? "00" : MillSeconds < 0.095f ? "0" + Mathf.RoundToInt(MillSeconds * 100).ToString() : Mathf.Min(Mathf.RoundToInt(MillSeconds * 100), 99).ToString();
 
             return minDisp + ":" + secDisp + ":" + mSecDisp;
         }else{
@@ -225,7 +225,7 @@ public static class gEncrypt
 		
 		string minDisp = Minutes < 1 ? "55" : Minutes < 10 ? "4"+Minutes.ToString() : Mathf.Clamp(Minutes,0,39).ToString();
 		string secDisp = Seconds < 10 ? "0"+Seconds.ToString() : Seconds.ToString();
-		string mSecDisp = MillSeconds < 0.01f ? "00" : MillSeconds < 0.1f ? "0"+Mathf.RoundToInt(MillSeconds*100).ToString() : Mathf.RoundToInt(MillSeconds*100).ToString();
+		string mSecDisp = MillSeconds < 0.01f ? "00" : MillSeconds < 0.095f ? "0"+Mathf.RoundToInt(MillSeconds*100).ToString() : Mathf.Min(Mathf.RoundToInt(MillSeconds*100),99).ToString();
 		
 		return string.Empty+minDisp+secDisp+mSecDisp;
     }
