@@ -65,6 +65,40 @@ public class MenuTests : Fresh
 	}
 
 	[Fact]
+	public void RevealedResetClearsProgressOnlyWhenResetProgressIsTapped()
+	{
+		PlayerPrefs.SetInt("sys_fs", 1);
+		PlayerPrefs.SetInt("sys_policy_ok", 1);
+		PlayerPrefs.SetInt("sys_tut_ok", 1);
+		gSys.Settings.Quality = QualityStage.Medium;
+		gSys.Settings.MusicMenu = false;
+		SaveRanks(0, 1, 6);
+		OpenMenu();
+		Tap(menu.MenuMain.About.Area);
+		Play("wait 2", "hold 100 400 16");
+		Assert.True(menu.MenuAbout.DBB.Visible);
+		Tap(menu.MenuAbout.Back.Area);
+		Tap(menu.MenuMain.Settings.Area);
+		Play("wait 2");
+		Tap(menu.MenuSettings.Quality.Fields[3].Negative);
+		Tap(menu.MenuSettings.Back.Area);
+		Play("wait 3");
+		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.Equal(6, gReg.AccInfo.Car[0].MissionInfo[0].rank);
+
+		menu = Object.FindObjectOfType<MenuController>();
+		Tap(menu.MenuMain.About.Area);
+		Play("wait 2", "hold 100 400 16");
+		Tap(menu.MenuAbout.DBB.Area);
+		Play("wait 13");
+		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.Equal(0, gReg.AccInfo.Car[0].MissionInfo[0].rank);
+		Assert.False(PlayerPrefs.HasKey(Info(0, 0).SvHash));
+		Assert.Equal(QualityStage.High, gSys.Settings.Quality);
+		Assert.False(gSys.Settings.MusicMenu);
+	}
+
+	[Fact]
 	public void ALockedCarShowsItsConditionsAndNoEnterUntilTheyHold()
 	{
 		OpenMenu();

@@ -67,18 +67,4 @@ public class WayInTests : Fresh
 		Assert.All(gReg.CheckLock(CarName.Intake), condition => Assert.True(condition.Done));
 		Assert.False(gReg.CheckLock(CarName.Bullet)[0].Done);
 	}
-
-	[Fact]
-	public void TheResetFlagClearsTheSavedProgressOnce()
-	{
-		InfoBlock info = Info(1, 2);
-		gReg.SaveMission(info.SvHash, 6, 20f);
-		gReg.SaveAchievement(info.AvHash);
-		gSys.Info.DoRS = true;
-
-		Play("load loader_m");
-		Assert.False(gSys.Info.DoRS);
-		Assert.False(PlayerPrefs.HasKey(info.SvHash) || PlayerPrefs.HasKey(info.AvHash));
-		Assert.Equal(0, gReg.AccInfo.PointsCurrent);
-	}
 }
