@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,28 @@ public class MissionTests : MissionBase
 		Assert.Equal(0, gpc.zonesUndone);
 		Assert.Equal(3, gpc.lifeCurrent);
 		Assert.InRange(gpc.rank, 1, 9);
+	}
+
+	[Fact]
+	public void OnAHandheldTheCarIsDrivenByTouchWithGasWheelAndBrake()
+	{
+		SystemInfo.deviceType = DeviceType.Handheld;
+		try
+		{
+			StartMission(0, 0);
+			VehicleInput.MobileKeyData keys = gpc.pInfo.vInput.mKeys;
+			Vector2 gas = keys.Gas.GetScreenRect().center, brake = keys.Brake.GetScreenRect().center, wheel = keys.Wheel.texCenter;
+			Play(FormattableString.Invariant($"hold {gas.x} {gas.y} 2"));
+			Assert.True(gpc.pInfo.Data.VeloKmh > 20f);
+			Play(FormattableString.Invariant($"drag {wheel.x - 200f} {wheel.y + 30f} {wheel.x + 200f} {wheel.y + 30f} 1"));
+			Assert.InRange(gpc.pTrans.eulerAngles.y, 10f, 90f);
+			Play(FormattableString.Invariant($"hold {brake.x} {brake.y} 3"));
+			Assert.True(gpc.pInfo.Data.VeloKmh < 0.5f);
+		}
+		finally
+		{
+			SystemInfo.deviceType = DeviceType.Desktop;
+		}
 	}
 
 	[Fact]

@@ -92,6 +92,7 @@ namespace UnityEngine
 			held.Clear(); now.Clear(); last.Clear();
 			mouseHeld = mouseNow = mouseLast = false;
 			mouse = Vector3.zero;
+			acceleration = new Vector3(0f, 0f, -1f);
 		}
 
 		public static Vector3 mousePosition { get { return mouse; } }
@@ -115,7 +116,8 @@ namespace UnityEngine
 
 		public static void ResetInputAxes() { }
 
-		public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
+		/// <summary>The device's tilt, set by the host (lying flat, face up, unless tilted).</summary>
+		public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
 
 		public static int touchCount { get { return mouseNow || mouseLast ? 1 : 0; } }
 		public static Touch GetTouch(int index)
@@ -127,7 +129,7 @@ namespace UnityEngine
 				fingerId = 0,
 				position = new Vector2(mouse.x, mouse.y),
 				deltaPosition = mouseNow && mouseLast ? new Vector2(mouse.x - mouseLastFrame.x, mouse.y - mouseLastFrame.y) : Vector2.zero,
-				phase = mouseNow && !mouseLast ? TouchPhase.Began : !mouseNow ? TouchPhase.Ended : TouchPhase.Stationary
+				phase = mouseNow && !mouseLast ? TouchPhase.Began : !mouseNow ? TouchPhase.Ended : mouse != mouseLastFrame ? TouchPhase.Moved : TouchPhase.Stationary
 			};
 		}
 	}
@@ -143,7 +145,8 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		/// <summary>Set by the host, as Screen is.</summary>
+		public static DeviceType deviceType = DeviceType.Desktop;
 		public static int systemMemorySize { get { return 2048; } }
 	}
 
