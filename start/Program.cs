@@ -22,6 +22,7 @@ public static class Program
 				case "--data": Application.persistentDataPath = Path.GetFullPath(args[i + 1]); break;
 				case "--stats": Game.StatsUrl = args[i + 1]; break;
 				case "--ads": Game.AdsUrl = args[i + 1]; break;
+				case "--device": SystemInfo.deviceType = (DeviceType)Enum.Parse(typeof(DeviceType), args[i + 1], true); break;
 				default:
 					Console.Error.WriteLine("unknown option " + args[i]);
 					return 2;
@@ -67,6 +68,21 @@ public static class Program
 				Input.SetMouse(new Vector2(Number(w[1]), Number(w[2])), false);
 				Engine.Frame();
 				break;
+			case "drag":
+				Vector2 from = new Vector2(Number(w[1]), Number(w[2])), to = new Vector2(Number(w[3]), Number(w[4]));
+				for (float t = 0f; t < Number(w[5]); t += Engine.FrameTime)
+				{
+					Input.SetMouse(Vector2.Lerp(from, to, t / Number(w[5])), true);
+					Engine.Frame();
+				}
+				Input.SetMouse(to, true);
+				Engine.Frame();
+				Input.SetMouse(to, false);
+				Engine.Frame();
+				break;
+			case "tilt":
+				Input.acceleration = new Vector3(Number(w[1]), 0f, -1f);
+				break;
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
 				Input.SetKey(key, true);
@@ -84,7 +100,8 @@ public static class Program
 				Engine.Frame();
 				break;
 			case "save":
-				UnityEngine.Object.FindObjectOfType<Mission>().Save();
+				try { UnityEngine.Object.FindObjectOfType<Mission>().Save(); }
+				catch (Exception e) { Engine.ReportException(e); }
 				break;
 			case "find":
 				Find(w.Length > 1 ? w[1] : "");

@@ -101,7 +101,7 @@ public static partial class Game
 		{
 			gpc.EditMode = true;
 			gpc.EditModeCar = gSys.LoadInfo.Car;
-			mission.File = new TextAsset(System.IO.File.ReadAllText(EditFile));
+			mission.File = System.IO.File.Exists(EditFile) ? new TextAsset(System.IO.File.ReadAllText(EditFile)) : null;
 			mission.FilePath = EditFile;
 			EditFile = null;
 		}

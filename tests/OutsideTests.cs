@@ -127,6 +127,16 @@ public class OutsideTests : MissionBase
 		Assert.Equal(original, File.ReadAllText(file));
 	}
 
+	[Fact]
+	public void AMissingFileToEditIsLeftToTheGameAndItsFailedSaveIsReported()
+	{
+		List<string> lines = new List<string>();
+		Engine.Output = lines.Add;
+		Play("load Valley edit " + Path.Combine(DataPath, "none.xml"), "wait 3", "save");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<Mission>().File);
+		Assert.Contains(lines, line => line.StartsWith("Exception: Unable to locate file"));
+	}
+
 	void Cache(string name, byte[] image)
 	{
 		string source = Path.Combine(DataPath, "source");

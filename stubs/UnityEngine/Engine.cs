@@ -136,7 +136,8 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ReportException(Exception e)
+		/// <summary>Prints an exception thrown by a script as the engine's console would, and goes on.</summary>
+		public static void ReportException(Exception e)
 		{
 			string where = e.StackTrace == null ? "" : e.StackTrace.Split('\n').FirstOrDefault() ?? "";
 			Output(e.GetType().Name + ": " + e.Message + " " + where.Trim());
