@@ -258,12 +258,13 @@ public static partial class Game
 		menu.SfxDialog = Sound(menu.gameObject, "menu_dialog");
 
 		MenuController.MainMenuData main = menu.MenuMain;
-		string[] mainNames = { "START", "SETTINGS", "ABOUT", "FACEBOOK", "MORE GAMES", "EXIT" };
+		// MORE GAMES last, with room below it for the ad image wsSuperAd hangs under it
+		string[] mainNames = { "START", "SETTINGS", "ABOUT", "FACEBOOK", "EXIT", "MORE GAMES" };
 		UiButton[] mainButtons = new UiButton[mainNames.Length];
 		for (int i = 0; i < mainNames.Length; i++)
-			mainButtons[i] = Button("main_" + mainNames[i].ToLowerInvariant().Replace(' ', '_'), new Vector3(0.82f, 0.78f - 0.12f * i, 0f), new Vector3(1.3f, 0.78f - 0.12f * i, 0f), wide, mainNames[i], "");
+			mainButtons[i] = Button("main_" + mainNames[i].ToLowerInvariant().Replace(' ', '_'), new Vector3(0.82f, 0.9f - 0.12f * i, 0f), new Vector3(1.3f, 0.9f - 0.12f * i, 0f), wide, mainNames[i], "");
 		main.Start = mainButtons[0]; main.Settings = mainButtons[1]; main.About = mainButtons[2];
-		main.Fasche = mainButtons[3]; main.More = mainButtons[4]; main.Exit = mainButtons[5];
+		main.Fasche = mainButtons[3]; main.Exit = mainButtons[4]; main.More = mainButtons[5];
 		main.LogActionUrl = StatsUrl;
 		main.CameraPos = new Vector3(4f, 1.5f, -6f);
 		main.LookPos = new Vector3(0f, 0.5f, 0f);

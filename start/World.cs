@@ -298,8 +298,9 @@ public static partial class Game
 	static GameObject Starter()
 	{
 		VehicleStarterButton starter = Ui<VehicleStarterButton>("vehicleStarter", Vector3.zero);
-		Rect inset = new Rect(-80f, -80f, 160f, 160f);
-		Vector3 middle = new Vector3(0.5f, 0.5f, 1f);
+		// above the pause menu's buttons and clear of the steering wheel's touch area at its largest
+		Rect inset = new Rect(-60f, -60f, 120f, 120f);
+		Vector3 middle = new Vector3(0.5f, 0.85f, 1f);
 		Texture("base", middle, inset, starter.transform);
 		Texture("icon", middle + Vector3.forward, inset, starter.transform);
 		Texture("iconDone", middle + Vector3.forward, inset, starter.transform).enabled = false;
