@@ -75,6 +75,25 @@ public class MissionFileTests : Fresh
 	}
 
 	[Fact]
+	public void NumbersReadBackUnderACommaDecimalCulture()
+	{
+		string file = Sample().WriteToFile();
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Mission read = NewMission();
+			read.ReadFromFile(file);
+			Assert.Equal(2.5f, read.Conditions.TimeOffsetDamper);
+			Assert.Equal(new Vector3(1.5f, 0f, -20.25f), read.Svar.Point);
+		}
+		finally
+		{
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void ShortForeignOrLaterFilesAreRefused()
 	{
 		string file = Sample().WriteToFile();

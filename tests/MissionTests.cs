@@ -82,6 +82,15 @@ public class MissionTests : MissionBase
 	}
 
 	[Fact]
+	public void StraightDrivingBetweenTwoShortRightTurnsIsNotCountedAgainstTheSteerOnlyLeftTask()
+	{
+		StartMission(3, 1);
+		Assert.Equal(OptionalTask.TypeCollection.SteerOnlyLeft, gpc.optional.Type);
+		Play("key UpArrow 0.6", "key RightArrow 0.2", "wait 0.1", "key UpArrow 1", "key RightArrow 0.1", "wait 0.1");
+		Assert.NotEqual(OptionalTask.States.Failed, gpc.optional.Status);
+	}
+
+	[Fact]
 	public void TheRankFollowsZonesTimeAndLives()
 	{
 		StartMission(0, 0);

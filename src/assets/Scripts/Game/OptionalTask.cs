@@ -155,6 +155,7 @@ public class OptionalTask : MonoBehaviour
         else
         {
             respond = floatingMsg + " (" + timeTreshold.ToString("n0") + "s)";
+            startTrackingDistance = false;
         }
 
         currentConditionState = distTreshold > 4f ? 2 : 0;
@@ -178,6 +179,7 @@ public class OptionalTask : MonoBehaviour
         else
         {
             respond = floatingMsg + " (" + timeTreshold.ToString("n0") + "s)";
+            startTrackingDistance = false;
         }
 
         currentConditionState = distTreshold > 4f ? 2 : 0;

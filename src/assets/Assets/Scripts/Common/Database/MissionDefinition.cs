@@ -299,7 +299,7 @@ namespace MissionFormat
           if (autoSerializedElement)
           {
             txtvalue = child.GetAttribute("_value");
-            elems[idx] = Convert.ChangeType(txtvalue, elemType);
+            elems[idx] = elemType.IsEnum ? Enum.Parse(elemType, txtvalue, true) : Convert.ChangeType(txtvalue, elemType, CultureInfo.InvariantCulture);
           }
           else
           {
@@ -328,7 +328,7 @@ namespace MissionFormat
       {
         txtvalue = def.GetAttribute(field.Name);
         if (!String.IsNullOrEmpty(txtvalue))
-          field.SetValue(target, Convert.ChangeType(txtvalue, type));
+          field.SetValue(target, Convert.ChangeType(txtvalue, type, CultureInfo.InvariantCulture));
       }
       // complex value types
       else if (type.IsValueType)
@@ -341,7 +341,7 @@ namespace MissionFormat
             field.SetValue(target, DateTime.FromFileTimeUtc(long.Parse(txtvalue, CultureInfo.InvariantCulture)));
           // special case: timespan
           else if (type == typeof(TimeSpan))
-            field.SetValue(target, new TimeSpan(0, 0, int.Parse(txtvalue, CultureInfo.InvariantCulture)));
+            field.SetValue(target, TimeSpan.FromSeconds(double.Parse(txtvalue, CultureInfo.InvariantCulture)));
           // special case: guid
           else if (type == typeof(Guid))
             field.SetValue(target, new Guid(txtvalue));
