@@ -94,6 +94,16 @@ public class MissionFileTests : Fresh
 	}
 
 	[Fact]
+	public void TheAverageTimeOfABestOffsetNotBelowTheAverageIsDampedWhole()
+	{
+		Mission m = NewMission();
+		m.Conditions.AuthorTime = 120;
+		m.Conditions.TimeBestOffset = 30;
+		m.Conditions.TimeAverageOffset = 20;
+		Assert.Equal(136, m.TimeAverage);
+	}
+
+	[Fact]
 	public void ShortForeignOrLaterFilesAreRefused()
 	{
 		string file = Sample().WriteToFile();

@@ -137,6 +137,16 @@ public class OutsideTests : MissionBase
 		Assert.Contains(lines, line => line.StartsWith("Exception: Unable to locate file"));
 	}
 
+	[Fact]
+	public void AFileEditedWithoutZonesIsNotOverwrittenBySave()
+	{
+		string file = Path.Combine(DataPath, "empty.xml");
+		Directory.CreateDirectory(DataPath);
+		File.WriteAllText(file, "");
+		Play("load Valley edit " + file, "wait 3", "save");
+		Assert.Equal("", File.ReadAllText(file));
+	}
+
 	void Cache(string name, byte[] image)
 	{
 		string source = Path.Combine(DataPath, "source");

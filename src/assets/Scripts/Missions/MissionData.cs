@@ -40,7 +40,8 @@ public class Mission : MonoBehaviour
         if (System.IO.File.Exists(FilePath) && FindObjectOfType<GamePlayControl>())
         {
             Info.Theme = FindObjectOfType<GamePlayControl>().Theme;
-            PackContentIntoBlocks();
+            if (!PackContentIntoBlocks())
+                return;
             setIncludes();
 			try
             {
@@ -51,6 +52,7 @@ public class Mission : MonoBehaviour
             catch(Exception ex)
             {
                 Debug.LogError("Error while writing data: " + ex.Message);
+                throw;
             }
             
         }
@@ -84,6 +86,7 @@ public class Mission : MonoBehaviour
             Debug.LogError("Unable to read the file.");
             if (!edit)
                 Application.LoadLevel("loader_m");
+            return;
         }
 
         if (!isBuildable)
@@ -263,7 +266,7 @@ public class Mission : MonoBehaviour
     
 #region PACK MANUALLY EDITED CONTENT
     //allow pack complete set of markers 
-    public void PackContentIntoBlocks()
+    public bool PackContentIntoBlocks()
     {
         ZoneControl[] allZones = transform.FindChild("Zones").transform.GetComponentsInChildren<ZoneControl>();
         if (allZones.Length > 0)
@@ -276,10 +279,12 @@ public class Mission : MonoBehaviour
             packZones(allZones);
             loadingDone = false;
             Debug.Log(PackLog);
+            return true;
         }
         else
         {
             Debug.LogError("[Mission]: PACKING DENIED! It is not allowed to pack a mission without zones!");
+            return false;
         }
     }
     
@@ -507,7 +512,7 @@ public class Mission : MonoBehaviour
             if (Conditions.TimeBestOffset < Conditions.TimeAverageOffset)
                 return Mathf.CeilToInt(Conditions.AuthorTime * (1f + ((Conditions.TimeAverageOffset / timeDamper) / 100f)));
             else
-                return Mathf.CeilToInt(Conditions.AuthorTime * (1f + ((Conditions.TimeBestOffset + 15f / timeDamper) / 100f)));
+                return Mathf.CeilToInt(Conditions.AuthorTime * (1f + (((Conditions.TimeBestOffset + 15f) / timeDamper) / 100f)));
         }
     }
     public int TimeLeast
