@@ -52,6 +52,22 @@ public class MenuTests : Fresh
 	}
 
 	[Fact]
+	public void SettingsChangedBeforeOpeningControlSizesAreKept()
+	{
+		OpenMenu();
+		Tap(menu.MenuMain.Settings.Area);
+		Play("wait 2");
+		Tap(menu.MenuSettings.Steering.Fields[3].Negative);
+		Tap(menu.MenuSettings.ControlScaling.Fields[0].Negative);
+		Assert.True(menu.MenuSettingsScale.active);
+		Play("wait 2");
+		Tap(menu.MenuSettingsScale.Back.Area);
+		Play("wait 2");
+		Tap(menu.MenuSettings.Back.Area);
+		Assert.Equal(2, gSys.Settings.Steering);
+	}
+
+	[Fact]
 	public void AChangedQualityReloadsTheMenu()
 	{
 		gSys.Settings.Quality = QualityStage.Medium;
@@ -144,6 +160,25 @@ public class MenuTests : Fresh
 		Play("wait 2");
 		Tap(menu.MissionDisplay.Dialog.buttonOk);
 		Assert.Equal("loader_w", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheDialogEndsItsAnimationOnTheMissionsRankCircleAndNumber()
+	{
+		SaveRanks(0, 3, 6);
+		OpenMenu();
+		Tap(menu.MenuMain.Start.Area);
+		Tap(menu.MenuCarSelect.Enter.Area);
+		Play("wait 2");
+		Tap(Object.FindObjectsOfType<MenuMissionButton>().First(b => b.refMissionNum == 3).myBase);
+		Engine.FrameTime = 0.3f;
+		try { Play("wait 2"); }
+		finally { Engine.FrameTime = 1f / 30f; }
+		GUITexture circle = menu.MissionDisplay.Dialog.transform.FindChild("circle_6").guiTexture;
+		Assert.True(circle.enabled);
+		Assert.Equal(0.5f, circle.color.a);
+		Assert.Equal(0.5f, menu.MissionDisplay.Dialog.transform.FindChild("base").guiTexture.color.a);
+		Assert.Equal("03", menu.MissionDisplay.Dialog.transform.FindChild("number").guiText.text);
 	}
 
 	[Fact]

@@ -188,6 +188,8 @@ public class MenuController : MonoBehaviour
                 // handle sub navigation: control scaling
                 if (MenuSettings.ControlScaling.respond == 1)
                 {
+                    applySettings();
+
                     MenuSettings.active = false;
                     MenuSettingsScale.active = true;
                 }
@@ -368,7 +370,7 @@ public class MenuController : MonoBehaviour
             if (!MissionDisplay.init) { MissionDisplay.init = true; toggleMissionDisplay(true); }
 
             // handle input
-            if (MissionDisplay.Dialog)
+            if (MissionDisplay.Dialog && cm.Clicked)
             {
                 // handle button [OK]
                 if (MissionDisplay.Dialog.buttonOk.HitTest(cm.releasePixel))

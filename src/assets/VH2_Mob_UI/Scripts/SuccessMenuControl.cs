@@ -238,6 +238,8 @@ public class SuccessMenuControl : MonoBehaviour
 			// Level Time
 			float levelTime = entryVisual.t <= 0 ? 1201f : entryVisual.t / 100f;
 			
+			// Proof rank
+			entryVisual.r = entryVisual.r > 9 ? 0 : entryVisual.r;
 			
 			// New Best time
 			newBestTime = entryVisual.r <= targetRank && levelTime > 1200f - gpc.timeCurrent;
@@ -259,9 +261,6 @@ public class SuccessMenuControl : MonoBehaviour
 				Achievement = gpc.optional.Status == OptionalTask.States.Complete ? AchievementPos : AchievementNeg;
 				Achievement.Setup ();
 			}
-			
-			// Proof rank
-			entryVisual.r = entryVisual.r > 9 ? 0 : entryVisual.r;
 			
 			// Store
 			if (entryVisual.r <= targetRank)

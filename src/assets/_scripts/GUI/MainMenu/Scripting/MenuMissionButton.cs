@@ -74,7 +74,7 @@ public class MenuMissionButton : MonoBehaviour
 		my.position = target;
 		rLeft = new Range() { Min = -0.25f, Max = target.x};
 		rRight = new Range() { Min = 1.25f, Max = target.x};
-		usingSpeed = (target.x < 0.5f)? 0: (target.x > 0.4f && target.x < 0.6f)? 1: 2;
+		usingSpeed = (target.x <= 0.4f)? 0: (target.x > 0.4f && target.x < 0.6f)? 1: 2;
 		transition(0,1);
 
 	}
@@ -87,6 +87,7 @@ public class MenuMissionButton : MonoBehaviour
 			case 1: bias = Medium.Evaluate(Mathf.Clamp01(bias));break;
 			case 2: bias = Slow.Evaluate(Mathf.Clamp01(bias));break;
 		}
+		buildUpStats(bias);
 
 		my.position = new Vector3(dir == 0? rRight.GetRangeValue(bias): rLeft.GetRangeValue(bias), my.position.y, my.position.z);
 		myBase.color = curCircle.color = new Color(0.5f,0.5f,0.5f,bias*0.5f);
@@ -99,7 +100,6 @@ public class MenuMissionButton : MonoBehaviour
 			NumField.color = new Color(1f,1f,1f,bias);
 		}
 		PointField.color = RatingSign.color = gReg.GetRankColor(refRank,bias);
-		buildUpStats(bias);
 		syncActiveState();
 	}
 

@@ -127,10 +127,11 @@ public class MenuMissionDialog : MonoBehaviour
 		if(go)
 		{
 			fac = (Time.time - tOff)* 1f;
+			if(fac > 1f) { fac = 1f; go = false; }
 			if(fac <= 1f){
 				move(flyCurve.Evaluate(fac*2));
-				opac(flyCurve.Evaluate(fac));
 				buildUpStats(fac);
+				opac(flyCurve.Evaluate(fac));
 			}
 
 			
