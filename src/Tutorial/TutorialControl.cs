@@ -249,7 +249,7 @@ public class TutorialControl : MonoBehaviour {
 		// reorder positions
 		Vector3 diffPos = new Vector3(0f, uiBase.pixelInset.height / Screen.height, uiBase.transform.localPosition.z+1); // general offset
 		Heading.transform.localPosition = diffPos; // override positon
-		HeadingCaption.transform.localPosition = new Vector3(diffPos.x + (Heading.pixelInset.width*0.5f)/Screen.width, diffPos.y + (Heading.pixelInset.height*0.5f)/Screen.width, diffPos.z+1);
+		HeadingCaption.transform.localPosition = new Vector3(diffPos.x + (Heading.pixelInset.width*0.5f)/Screen.width, diffPos.y + (Heading.pixelInset.height*0.5f)/Screen.height, diffPos.z+1);
 
 		Vector3 buttonPos = new Vector3((Screen.width - Mathf.Round(16*sizeFac))/ Screen.width, uiBase.pixelInset.height * 0.5f / Screen.height, uiBase.transform.localPosition.z+1); 
 		Button.transform.localPosition = buttonPos;
@@ -271,7 +271,7 @@ public class TutorialControl : MonoBehaviour {
 			Heading.transform.localPosition = diffPos; // override positon
 		HeadingCaption = transform.FindChild("UI/line_bottom/tx_heading").guiText;
 		HeadingCaption.text = string.Empty;
-		 HeadingCaption.transform.localPosition = new Vector3(diffPos.x + (Heading.pixelInset.width*0.5f)/Screen.width, diffPos.y + (Heading.pixelInset.height*0.5f)/Screen.width, diffPos.z+1); 
+		 HeadingCaption.transform.localPosition = new Vector3(diffPos.x + (Heading.pixelInset.width*0.5f)/Screen.width, diffPos.y + (Heading.pixelInset.height*0.5f)/Screen.height, diffPos.z+1); 
 
 		// button 
 		Button = transform.FindChild ("UI/line_bottom/button").guiTexture;

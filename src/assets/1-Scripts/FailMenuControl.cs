@@ -65,7 +65,7 @@ public class FailMenuControl : MonoBehaviour
             }
 
             gpc.pInfo.forceBrake = Mathf.Lerp(0f, 1f, fac * 0.5f);
-            gpc.pInfo.vCamera.yawAngle += Time.unscaledDeltaTime;
+            if (Event.current.type == EventType.Repaint) gpc.pInfo.vCamera.yawAngle += Time.unscaledDeltaTime;
             gpc.pInfo.allowedThrottle = 0f;
         }
 

@@ -74,7 +74,7 @@ public class InfometerControl : MonoBehaviour
 		txTimer.text = "NaN";
 		Color cInvis = Color.clear;
 		txTimer.enabled = GlowTimer.enabled = TimerSuccess.enabled = TimerFailed.enabled = TimerHint.enabled = TimerBase.enabled = false;
-		txTimer.color = GlowTimer.color = TimerFailed.color = TimerFailed.color = TimerHint.color = TimerBase.color = cInvis;
+		txTimer.color = GlowTimer.color = TimerSuccess.color = TimerFailed.color = TimerHint.color = TimerBase.color = cInvis;
 
 		// Initial Hit-Values
 		AchievementRoot.localPosition = new Vector3(vColumnsRows[1], vColumnsRows[2], 0f); 
@@ -197,7 +197,7 @@ public class InfometerControl : MonoBehaviour
 		while(lerp <= 1.0f) {
 			lerp += Time.deltaTime * 2f;
 			TimerHint.transform.localPosition = Vector3.Lerp(curVec, cacheHintPos, lerp);
-			if(lerp > 0.15f){
+			if(lerp > 0.15f && !showTimer){
 				showTimer = true;
 				realign(0f);
 			}

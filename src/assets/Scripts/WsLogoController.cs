@@ -45,7 +45,7 @@ public class WsLogoController : MonoBehaviour
 		if(!logoDone)
 		{
 			float oVal 	= Mathf.Lerp(0f,1.0f,Time.time-tOffset);
-			float fxVal 	= Mathf.Lerp(0f,0.5f,Time.time-0.5f);
+			float fxVal 	= Mathf.Lerp(0f,0.5f,Time.time-tOffset-0.5f);
 			float aniPos = Time.time-tOffset;
 			
 			float cOff = Mathf.Clamp(oVal+(aData.rmsValue*1.5f),0,2);
