@@ -41,7 +41,7 @@ public static partial class Game
 		tone.cBright = new Color(0.6f, 0.6f, 0.5f, 0.2f);
 		tone.cHalfTone = new Color(0.3f, 0.35f, 0.4f, 0.2f);
 		tone.cDark = new Color(0.1f, 0.1f, 0.2f, 0.4f);
-		tone.toneShader = new Material();
+		tone.toneShader = Resources.Load<Material>("Materials/sTone");
 		tone.toneMask = Resources.Load<Texture>("Textures/sTone_mask");
 		foreach (var area in new[] { new { State = sToneControl.States.Dark, At = new Vector3(0f, 0f, -35f), Size = 12f }, new { State = sToneControl.States.Bright, At = new Vector3(0f, 0f, 10f), Size = 20f } })
 		{

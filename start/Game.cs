@@ -108,7 +108,7 @@ public static partial class Game
 		wl.LegalElements = new[] { wl.Warning.gameObject.AddComponent<UiFade>(), wl.Disclaim.gameObject.AddComponent<UiFade>() };
 		foreach (UiFade fade in wl.LegalElements)
 			fade.AutomaticStart = false;
-		wl.glowShader = new Material();
+		wl.glowShader = Resources.Load<Material>("Materials/logo_glow");
 		wl.glowAnim = new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(3f, 1.5f));
 		wl.glowAlpha = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f), new Keyframe(3f, 0f));
 	}
@@ -160,7 +160,7 @@ public static partial class Game
 		tc.Npc = new GameObject("npc").transform;
 		tc.Npc.position = new Vector3(70f, 0f, -38f);
 		tc.ghostNode = new GameObject("ghost").transform;
-		tc.GhostCarShader = new Material();
+		tc.GhostCarShader = Resources.Load<Material>("Materials/ghost_car");
 		tc.GhostCarFx = new[] { new GameObject("Lights"), new GameObject("Trailer") };
 		foreach (GameObject fx in tc.GhostCarFx)
 			fx.transform.parent = tc.ghostNode;
@@ -335,16 +335,16 @@ public static partial class Game
 		blendTex.AnchorAt = UiTextureBuilder.Anchors.BottomLeft;
 		menu.SuperBlend = blend.AddComponent<Superblend>();
 
-		menu.LoadedCar.MatBody = new Material();
-		menu.LoadedCar.MatWheel = new Material();
-		menu.LoadedCar.MatLight = new Material();
-		menu.LoadedCar.MatShadow = new Material();
+		menu.LoadedCar.MatBody = Resources.Load<Material>("Materials/menu_car_body");
+		menu.LoadedCar.MatWheel = Resources.Load<Material>("Materials/menu_car_wheel");
+		menu.LoadedCar.MatLight = Resources.Load<Material>("Materials/menu_car_light");
+		menu.LoadedCar.MatShadow = Resources.Load<Material>("Materials/menu_car_shadow");
 		menu.LoadedCar.ShadeBody = Resources.Load<Cubemap>("Cubemaps/body");
 		menu.LoadedCar.ShadeWheels = Resources.Load<Cubemap>("Cubemaps/wheels");
 		GameObject leak = new GameObject("light_leak");
 		leak.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Meshes/light_leak");
 		menu.LightLeak.Source = leak.AddComponent<MeshRenderer>();
-		menu.LightLeak.Mat = menu.LightLeak.Source.sharedMaterial = new Material();
+		menu.LightLeak.Mat = menu.LightLeak.Source.sharedMaterial = Resources.Load<Material>("Materials/light_leak");
 
 		MenuMissionButton card = Template<MenuMissionButton>("mission_card", new Vector2(240f, 180f), Circles().Concat(new[] { "aDone", "aUndone" }).ToArray(), new[] { "number", "points", "rating_prefix", "rating_sign" });
 		card.Slow = card.Medium = card.Fast = Linear;

@@ -62,7 +62,7 @@ public static partial class Game
 	{
 		go.AddComponent<MeshFilter>().sharedMesh = Resources.Load<Mesh>("Meshes/" + mesh);
 		MeshRenderer r = go.AddComponent<MeshRenderer>();
-		r.sharedMaterial = new Material();
+		r.sharedMaterial = new Material(Resources.Load<Material>("Materials/" + mesh));
 		return r;
 	}
 
@@ -205,8 +205,8 @@ public static partial class Game
 		com.JointFwd = -2.3f;
 		com.WheelLod.ModelLeftHi = com.WheelLod.ModelRightHi = Resources.Load<Mesh>("Meshes/wheel");
 		com.WheelLod.ModelLeftLo = com.WheelLod.ModelRightLo = Resources.Load<Mesh>("Meshes/wheel_lo");
-		com.WheelLod.MaterialHi = new Material();
-		com.WheelLod.MaterialLo = new Material();
+		com.WheelLod.MaterialHi = Resources.Load<Material>("Materials/wheel");
+		com.WheelLod.MaterialLo = Resources.Load<Material>("Materials/wheel_lo");
 		car.AddComponent<VehicleInput>();
 		VehicleDriveControl drive = car.AddComponent<VehicleDriveControl>();
 		drive.AutoClutch = drive.AutoShift = true;
@@ -285,7 +285,7 @@ public static partial class Game
 		obstacle.AddComponent<Rigidbody>().mass = type == ObstacleTypes.SingleCone ? 4f : 60f;
 		ObstacleControl control = obstacle.AddComponent<ObstacleControl>();
 		control.Type = type;
-		control.MatLow = control.MatMedium = control.MatHigh = new Material();
+		control.MatLow = control.MatMedium = control.MatHigh = Resources.Load<Material>("Materials/obstacle_" + type);
 		GameObject collider = Child("collider", obstacle.transform, Vector3.zero);
 		collider.tag = "Obstacle";
 		Vector3 size = type == ObstacleTypes.SingleCone ? new Vector3(0.4f, 0.8f, 0.4f) : type == ObstacleTypes.Pillar ? new Vector3(0.5f, 1.1f, 0.5f) : new Vector3(3f, 1f, 0.4f);

@@ -41,7 +41,10 @@ public class EffectsTests : MissionBase
 	public void WithToningOffNothingIsToned()
 	{
 		gSys.Settings.sTone = false;
+		System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+		Engine.Output = lines.Add;
 		StartMission(0, 0);
+		Assert.DoesNotContain(lines, line => line.Contains("Exception"));
 		Assert.Null(Object.FindObjectOfType<sToneControl>());
 		Assert.Null(GameObject.Find("sTone_screen"));
 	}

@@ -40,6 +40,19 @@ public class MissionTests : MissionBase
 	}
 
 	[Fact]
+	public void AnEngineStartedWithoutItsStartSoundRunsAndStopsAgain()
+	{
+		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission0")).text;
+		Play("load loader_w", "wait 2");
+		gpc = UnityEngine.Object.FindObjectOfType<GamePlayControl>();
+		gpc.pInfo.vSound.StartEngine.enabled = false;
+		Play("key I 0", "wait 1");
+		Assert.True(gpc.pInfo.Data.IsRunning);
+		Play("key I 0", "wait 1");
+		Assert.False(gpc.pInfo.Data.IsRunning);
+	}
+
+	[Fact]
 	public void HittingAConeCostsALife()
 	{
 		StartMission(0, 1);

@@ -65,7 +65,7 @@ public class TestExhaust : MonoBehaviour {
 			} // player car
 		else{ // traffic or AI car - use motion
 
-			setMotion.Life = MaxDistance / Mathf.Clamp(velo, MaxDistance, DisappearSpeed); // calculate how fast the fx disappear
+			setMotion.Life = MaxDistance / Mathf.Clamp(velo, MaxDistance, DisappearSpeed / 3.6f); // calculate how fast the fx disappear
 
 			if (ExhaustFx[0].enableEmission){ // speed up emission
 				// set back emission after overdriving it (caused by fast accelerations)

@@ -11,7 +11,7 @@ public class Environment : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	
-		if(! Dome) Destroy(this);
+		if(! Dome) { enabled = false; Destroy(this); }
 
 		reference = transform;
 		rot = Quaternion.identity;

@@ -65,6 +65,7 @@ public class sToneControl : MonoBehaviour
             if (myMesh)
                 Destroy(myMesh.gameObject);
 
+            enabled = false;
             Destroy(this);
         }
     }

@@ -82,7 +82,7 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> properties = new Dictionary<string, object>();
 
-		public Material() { }
+		internal Material() { }
 		public Material(Material source)
 		{
 			name = source.name;

@@ -281,7 +281,7 @@ namespace UnityEngine
 			Object found;
 			if (!art.TryGetValue(key, out found))
 			{
-				found = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type);
+				found = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
 				found.name = Path.GetFileName(path);
 				art[key] = found;
 			}

@@ -31,7 +31,10 @@ public class UiFade : MonoBehaviour
 	{
 		isText = (GetComponent<GUIText>() != null);
 		if (GetComponent<GUIText>() == null && GetComponent<GUITexture>() == null)
+		{
 			Destroy(this);
+			return;
+		}
 		TravelDuration = Mathf.Clamp(TravelDuration, 0.001f, 10f);
 		useOffset = StartingOffset > 0;
 		if (UseAcutalColorAsTarget)

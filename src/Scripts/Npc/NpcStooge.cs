@@ -76,6 +76,7 @@ public class NpcStooge : MonoBehaviour
         {
             Debug.LogError("[" + name + "]: Unable to find waypoint group..");
             Destroy(gameObject);
+            return;
         }
 
         // Give every waypoint a number to recognize which one is the current one.

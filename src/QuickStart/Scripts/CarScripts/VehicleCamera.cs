@@ -248,7 +248,7 @@ public class VehicleCamera : MonoBehaviour
           float topHeight = Mathf.Lerp(myTransform.position.y, TopView.target.position.y + TopView.Height, Time.deltaTime * 3f);
           if (trailerActive && reverse)
           {
-            myTransform.position = new Vector3(TopView.targetTrailer.position.x, topHeight, TopView.targetTrailer.position.z) + (TopView.target.forward * TopView.Offset);
+            myTransform.position = new Vector3(TopView.targetTrailer.position.x, topHeight, TopView.targetTrailer.position.z) + (TopView.targetTrailer.forward * TopView.Offset);
             myTransform.rotation = Quaternion.Euler(88f, TopView.targetTrailer.rotation.eulerAngles.y, 0f);
           }
           else

@@ -191,6 +191,8 @@ public class VehicleCOM : MonoBehaviour
 				StartCoroutine( releaseBrakes( vSound.StartEngine.source.clip.length * vSound.StartBlendFactor,
 											   vSound.StartEngine.source.clip.length ) );
 			}
+			else
+				StartCoroutine( releaseBrakes( 0.0f, 0.0f ) );
 			if( vLights )
 			{
 				if( vLights.HeadlightMode == VehicleLights.HeadlightModes.FixedByAngle ||

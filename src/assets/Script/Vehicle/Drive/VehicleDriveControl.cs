@@ -280,7 +280,7 @@ public class VehicleDriveControl : MonoBehaviour
 				if(AutoShiftRevs.Min < 100f && AutoShiftRevs.Max < 100f) {
 					AutoShiftRevs = new Range{Min = gd.shiftDownRpm, Max = gd.shiftUpRpm};
 				} else if(AutoShiftRevs.Min > AutoShiftRevs.Max) {
-					AutoShiftRevs = new Range{Min = gd.shiftDownRpm, Max = AutoShiftRevs.Max};
+					AutoShiftRevs = new Range{Min = AutoShiftRevs.Min, Max = gd.shiftUpRpm};
 				} else if(AutoShiftRevs.Min < 100f){
 					AutoShiftRevs = new Range{Min = gd.shiftDownRpm, Max = AutoShiftRevs.Max};
 				} else if(AutoShiftRevs.Max < 100f) {

@@ -108,16 +108,15 @@ public class VehicleExhaust : MonoBehaviour
 			}
 		// Motion state
 		} else {
-			setMotion.Life = this.MaxDistance / (Mathf.Clamp(com.Data.Velo,this.MaxDistance,DisappearSpeed));
+			setMotion.Life = this.MaxDistance / (Mathf.Clamp(com.Data.Velo,this.MaxDistance,DisappearSpeed / 3.6f));
 			
 			if(psys[0].enableEmission) {
 				setMotion.Rate = (psys[0].particleCount < this.Density)?psys[0].emissionRate += (Density - psys[0].particleCount)*0.05f:((psys[0].particleCount > this.Density)?psys[0].emissionRate -= (psys[0].particleCount - Density)*0.05f:psys[0].emissionRate);	
 				setMotion.Size = setSource.Size + setSource.Size*(SpeedGrow * Mathf.Clamp01(com.Data.VeloKmh / this.DisappearSpeed)); // Gets bigger by speed growing
 				setMotion.Alpha = Mathf.Lerp(setSource.Alpha,0f, Mathf.Clamp01((com.Data.VeloKmh - this.DisappearSpeed)/10f)); // Invisible beyond DISAPPEAR-SPEED
 				setMotion.Speed = 0.01f;
-				
-				applySettings(setMotion);
 			}
+			applySettings(setMotion);
 			
 			lerp2Idle = 0f;
 		}

@@ -100,7 +100,7 @@ public class wsLodControl : MonoBehaviour {
 			 break;
 	   }
 
-	   if(Root.SyncCenter) { Root.CollectiveOrigine = transform.position; }
+	   if(Root.SyncCenter) { Root.CollectiveOrigine = transform.position; foreach(var a in Root.Areas) a.Origine = new Vector2(transform.position.x, transform.position.z); }
 	}
 
 	void rectangularSingleUpdate()
@@ -315,7 +315,7 @@ public class wsLodControl : MonoBehaviour {
 			 for (int i = 0, s = Root.Areas.Length; i < s; i++) 
 			 {
 				Gizmos.color = getAssociatedColor(Root.Areas[i].AssociatedStage);
-				Gizmos.DrawWireSphere(Root.CollectiveOrigine, Root.Areas[i].Size.x);
+				Gizmos.DrawWireSphere(new Vector3(Root.Areas[i].Origine.x, Root.CollectiveOrigine.y, Root.Areas[i].Origine.y), Root.Areas[i].Size.x);
 			 }
 		  }
 	   }
