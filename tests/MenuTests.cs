@@ -68,6 +68,15 @@ public class MenuTests : Fresh
 	}
 
 	[Fact]
+	public void ALongPressOnAButtonIsNoClick()
+	{
+		OpenMenu();
+		Rect start = menu.MenuMain.Start.Area.GetScreenRect();
+		Play(System.FormattableString.Invariant($"hold {start.center.x} {start.center.y} 2"), "wait 1");
+		Assert.False(menu.MenuCarSelect.active);
+	}
+
+	[Fact]
 	public void AChangedQualityReloadsTheMenu()
 	{
 		gSys.Settings.Quality = QualityStage.Medium;

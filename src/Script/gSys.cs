@@ -12,7 +12,7 @@ public static class gSys
     {
         var tag = urlToFileTag(url);
 
-        var cacheFile = new Texture2D(2, 2);
+        Texture2D cacheFile = null;
 
         try
         {
@@ -23,7 +23,11 @@ public static class gSys
             Debug.Log("[AdCache]: Catched fromPhysicalCache() error:+\n<ex> " + ex + " </ex>");
         }
 
-        return cacheFile.width > 100 ? cacheFile : new Texture2D(2, 2);
+        if (cacheFile && cacheFile.width > 100)
+            return cacheFile;
+        if (cacheFile)
+            UnityEngine.Object.Destroy(cacheFile);
+        return new Texture2D(2, 2);
     }
 
 
@@ -129,7 +133,10 @@ public static class gSys
 
         //too small images
         if (texFile.width + texFile.height < 300)
+        {
             cacheEligible = false;
+            cacheToOverwrite = string.Empty;
+        }
 
         if (cacheEligible || cacheToOverwrite.Length == 5)
         {
@@ -150,9 +157,9 @@ public static class gSys
             }
 
             imgData = null;
-            UnityEngine.Object.Destroy(texFile);
-            texFile = null;
         }
+        UnityEngine.Object.Destroy(texFile);
+        texFile = null;
     }
 
     #endregion
@@ -380,7 +387,7 @@ public static class gSys
 
         public static float SizeMulLegacy
         {
-            get { return SizeMode == ScreenSizes.HD ? 2.15f : SizeMode == ScreenSizes.MD ? 1.6f : 1; }
+            get { return SizeModeLegacy == ScreenSizes.HD ? 2.15f : SizeModeLegacy == ScreenSizes.MD ? 1.6f : 1; }
         }
 
 

@@ -14,10 +14,10 @@ public class Superblend : MonoBehaviour {
 	}
 	void Update(){
 		//simple linear cut, since there is no more time difference within the transition holders
-		myTex.color=Color.Lerp(Off,On,Mathf.Clamp01(target>bias?bias+((Time.time-tOff)*1.334f):bias-((Time.time-tOff)*1.334f)));
+		myTex.color=Color.Lerp(Off,On,Mathf.Clamp01(target>0?bias+((Time.time-tOff)*1.334f):bias-((Time.time-tOff)*1.334f)));
 	}
 	public void Blend(bool state){
-		bias=Mathf.Clamp01(target>bias?bias+((Time.time-tOff)*1.334f):bias-((Time.time-tOff)*1.334f));
+		bias=Mathf.Clamp01(target>0?bias+((Time.time-tOff)*1.334f):bias-((Time.time-tOff)*1.334f));
 		tOff=Time.time;
 		target=state?1:0;
 	}

@@ -14,8 +14,8 @@ public class UiClickManager : MonoBehaviour
 	public bool IsHeldDown, Clicked, Released;
 	private bool clickTracked = true, preventDoubleEvent;
 	private float heldDownTime, heldDownTimeOffset;
-	private int sw = Screen.width,
-		sh = Screen.height;
+	private int sw,
+		sh;
 	private Vector2 lastHeldVec;
 	private Range CutOff = new Range { Min = -0.001f, Max = 0.001f };
 
@@ -88,6 +88,8 @@ public class UiClickManager : MonoBehaviour
 	/// </summary>
 	private void OnGUI()
 	{
+		sw = Screen.width;
+		sh = Screen.height;
 		if (TouchAsInput)
 		{
 			IsHeldDown = (Input.touchCount > 0);
@@ -107,7 +109,7 @@ public class UiClickManager : MonoBehaviour
 				{
 					preventDoubleEvent = true;
 					releaseVec = new Vector2(t0.position.x / sw, t0.position.y / sh);
-					heldDownTime = 0f;
+					timerWhileHeld();
 				}
 				heldVec = new Vector2(t0.position.x / sw, t0.position.y / sh);
 				Released = false;
@@ -134,7 +136,7 @@ public class UiClickManager : MonoBehaviour
 			if (Input.GetMouseButtonUp(0))
 			{
 				releaseVec = new Vector2(Input.mousePosition.x / sw, Input.mousePosition.y / sh);
-				heldDownTime = 0f;
+				timerWhileHeld();
 			}
 			if (IsHeldDown)
 			{

@@ -52,7 +52,8 @@ public class UiShwubble : MonoBehaviour
 		{
 			float factor = ((int)AlongAxis == 0) ? ((transform.transform.parent) ? transform.transform.parent.position.x : 0f) : ((transform.transform.parent) ? transform.transform.parent.position.y : 0f);
 			StartPosition += factor;
-			TargetPosition += factor;
+			if (!ActualPositionIsTarget)
+				TargetPosition += factor;
 		}
 
 		if ((int)AlongAxis == 0)
@@ -112,10 +113,11 @@ public class UiShwubble : MonoBehaviour
 		for (;isShwubbling;)
 			yield return new WaitForEndOfFrame();
 
+		float from = ((int)AlongAxis == 0) ? transform.position.x : transform.position.y;
 		if (queueOrderDir)
-			StartCoroutine(shwubble(StartPosition, TargetPosition, true));
+			StartCoroutine(shwubble(from, TargetPosition, true));
 		else
-			StartCoroutine(shwubble(TargetPosition, StartPosition, false));
+			StartCoroutine(shwubble(from, StartPosition, false));
 		queued = false;
 
 	}

@@ -144,7 +144,7 @@ public class UiTextureBuilder : MonoBehaviour
 			switch (gSys.Info.SizeModeLegacy)
 			{
 				case ScreenSizes.LD: width /= 2.15f; height /= 2.15f; break;
-				case ScreenSizes.MD: width /= 1.6f; height /= 1.6f; break;
+				case ScreenSizes.MD: width /= 2.15f / 1.6f; height /= 2.15f / 1.6f; break;
 			}
 		}
 		if (Capable == Capabilities.RecalculateFromLd || Capable == Capabilities.CustomFromLd)

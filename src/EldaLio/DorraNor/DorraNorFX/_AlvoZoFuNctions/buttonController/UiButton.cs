@@ -209,6 +209,7 @@ public class UiButton : MonoBehaviour {
 
 	void syncActiveState()
 	{
+	   if(!Area) return;
 	   Area.enabled = (Area.color.a > 0.05f)? true : false;
 	   if(AttachedIcon.Node) { AttachedIcon.Node.enabled = (Area.color.a > 0.05f)? true : false; }
 	   if(AttachedText.Node) { AttachedText.Node.enabled = (AttachedText.Node.color.a > 0.05f)? true : false; }

@@ -82,7 +82,7 @@ public class wsSuperAd : MonoBehaviour{
 				{
 					var aTex = new WWW(caa + linkLoc);
 					yield return aTex;
-					if(aTex.isDone && aTex.texture) // parse it
+					if(aTex.isDone && string.IsNullOrEmpty(aTex.error) && aTex.texture) // parse it
 					{
 						createAdField(aTex.texture);
 						gSys.ToAdCache(aTex);
