@@ -111,6 +111,7 @@ public class TrafficLight : MonoBehaviour {
 		{		
 			toggleYellow(false);
 			yield return new WaitForSeconds(0.75f);
+			if(State != States.Free) yield break;
 			toggleYellow(true);
 			yield return new WaitForSeconds(0.75f);
 		}

@@ -29,6 +29,19 @@ public class NpcTests : MissionBase
 	}
 
 	[Fact]
+	public void AScriptedCarSwitchingDirectionAtAWaypointTargetsOnlyTheNextOne()
+	{
+		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace("collectRange=\"3\" WaitTime=\"0\" OnArrival=\"0\"", "collectRange=\"3\" WaitTime=\"0\" OnArrival=\"1\"");
+		Play("load loader_w", "wait 2", "key I 0", "wait 3");
+		gpc = Object.FindObjectOfType<GamePlayControl>();
+		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
+		DriveTo(gpc.pTrans, -52f);
+		RunUntil(() => npc.targetedWaypoint > 0, 30f);
+		Play("wait 0.3");
+		Assert.Equal(1, npc.targetedWaypoint);
+	}
+
+	[Fact]
 	public void HittingAParkedCarSetsOffItsAlarmAndCostsALife()
 	{
 		StartMission(0, 4);
@@ -55,6 +68,22 @@ public class NpcTests : MissionBase
 		east.State = TrafficLight.States.Go;
 		RunUntil(() => waiting == null || waiting.transform.position.z > 102f, 20f);
 		Assert.True(waiting == null || waiting.transform.position.z > 102f);
+	}
+
+	[Fact]
+	public void ALightStoppedInTheDarkHalfOfItsBlinkShowsRedAlone()
+	{
+		StartMission(0, 0);
+		Object.DestroyImmediate(Object.FindObjectOfType<TrafficLightControl>());
+		TrafficLight east = GameObject.Find("light_east").GetComponent<TrafficLight>();
+		east.State = TrafficLight.States.Off;
+		Play("wait 0.1");
+		east.State = TrafficLight.States.Free;
+		Play("wait 0.2");
+		east.State = TrafficLight.States.Stop;
+		Play("wait 3");
+		Assert.True(east.LightChipsRed[0].enabled);
+		Assert.False(east.LightChipsYellow[0].enabled);
 	}
 
 	[Fact]

@@ -141,7 +141,7 @@ public class NpcStooge : MonoBehaviour
         { cycleWaypoints(); }
 
         // Are we pushe-smashed yet? ^^
-        if (contacted && !contactExecuted)
+        if (contacted && !contactExecuted && onContact != ContactCollection.Ignore)
         {
             contactExecuted = ended = true;
 
@@ -302,11 +302,11 @@ public class NpcStooge : MonoBehaviour
             {
                 // just continue..
                 case NpcStoogePoint.ArrivalOrders.ForwardNext:
-                    StartCoroutine(wpContinue(TaskCollection.DriveFwd));
+                    if (!waiting) StartCoroutine(wpContinue(TaskCollection.DriveFwd));
                     break;
 
                 case NpcStoogePoint.ArrivalOrders.ReverseNext:
-                    StartCoroutine(wpContinue(TaskCollection.DriveRvs));
+                    if (!waiting) StartCoroutine(wpContinue(TaskCollection.DriveRvs));
                     break;
 
                 // wait then continue..
@@ -382,8 +382,10 @@ public class NpcStooge : MonoBehaviour
     {
         if(targetTask != task) 
         {
+            waiting = true;
             yield return new WaitForSeconds(directives.fwdRvsSwitchTime);
-            task = targetTask;
+            waiting = false;
+            if(!contactExecuted) task = targetTask;
         }
 
         targetedWaypoint = Mathf.Clamp(waypoints[targetedWaypoint].autoID + 1, 0, waypoints.Length - 1);
