@@ -42,6 +42,20 @@ public class NpcTests : MissionBase
 	}
 
 	[Fact]
+	public void ABlinkerSwitchedFromLeftToRightLeavesTheLeftOff()
+	{
+		StartMission(0, 5);
+		NpcFx fx = Object.FindObjectOfType<NpcStooge>().GetComponent<NpcFx>();
+		fx.BlinkMode = NpcFx.BlinkModes.Left;
+		Play("wait 1");
+		fx.BlinkMode = NpcFx.BlinkModes.Right;
+		Play("wait 1");
+		bool leftLit = false;
+		RunUntil(() => leftLit |= fx.BlinkerLeft.enabled, 2f);
+		Assert.False(leftLit);
+	}
+
+	[Fact]
 	public void HittingAParkedCarSetsOffItsAlarmAndCostsALife()
 	{
 		StartMission(0, 4);

@@ -32,6 +32,7 @@ public class NpcFx : MonoBehaviour
 	public bool forceOff;
 
 	private NpcEngine e;
+	private int blinkRun;
 
 	#endregion
 
@@ -65,9 +66,9 @@ public class NpcFx : MonoBehaviour
 		}
 		else
 		{
-			BrakeLights.enabled = false;
+			brake = BrakeLights.enabled = false;
 			if (ReverseLights)
-				ReverseLights.enabled = false;
+				reverse = ReverseLights.enabled = false;
 
 			if (HeadLights)
 				HeadLights.enabled = false;
@@ -77,6 +78,7 @@ public class NpcFx : MonoBehaviour
 		{
 			// abort current running coroutine
 			blink = false;
+			blinkRun++;
 			switch (BlinkMode)
 			{
 				case BlinkModes.None:
@@ -114,8 +116,9 @@ public class NpcFx : MonoBehaviour
 	private IEnumerator blinkProcess(Renderer element)
 	{
 		var hazard = !element;
+		var run = blinkRun;
 
-		while (blink)
+		while (blink && run == blinkRun)
 		{
 			if (!hazard)
 			{
