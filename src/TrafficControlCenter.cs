@@ -84,7 +84,7 @@ public class TrafficControlCenter : MonoBehaviour {
 		{
 			if(Prewarm && PrewarmCount > 0)
 			{
-				if(PrewarmPoints.Count >= PrewarmCount && PrewarmCount < PrewarmPoints.Count)
+				if(PrewarmPoints.Count >= PrewarmCount && PrewarmCount <= PrewarmPoints.Count)
 				{
 					spawingInProgress = true;
 					StartCoroutine(prewarmNow());

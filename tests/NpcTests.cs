@@ -101,6 +101,22 @@ public class NpcTests : MissionBase
 	}
 
 	[Fact]
+	public void ACarQueuedBehindAWaitingCarStopsAtTheRedLightWhenTheCarAheadIsGone()
+	{
+		StartMission(0, 0);
+		Object.DestroyImmediate(Object.FindObjectOfType<TrafficLightControl>());
+		TrafficLight east = GameObject.Find("light_east").GetComponent<TrafficLight>();
+		east.State = TrafficLight.States.Stop;
+		NpcDefault follower = null;
+		RunUntil(() => (follower = Object.FindObjectsOfType<NpcDefault>().FirstOrDefault(n => n.frontManWaitForLight && n.myKmh < 1f)) != null, 90f);
+		Assert.NotNull(follower);
+		Object.DestroyImmediate(Object.FindObjectsOfType<NpcDefault>().First(n => n.iWaitForLight && n.WpActive && n.WpActive.AssociatedTrafficLight == east).gameObject);
+		Play("wait 10");
+		Assert.True(follower.iWaitForLight);
+		Assert.InRange(follower.transform.position.x, 30f, 50f);
+	}
+
+	[Fact]
 	public void TheTrafficCentreKeepsItsCarCount()
 	{
 		StartMission(0, 0);

@@ -67,7 +67,7 @@ public class NpcWheel : MonoBehaviour {
 
 		if(fwdAngle > 360000) fwdAngle = 0;
 		fwdAngle += Mathf.Clamp(wCollider.rpm, -1500, 1500) * 6 * Time.deltaTime;
-		Model.rotation = wColliderTransform.rotation * Quaternion.Euler( fwdAngle, wCollider.steerAngle, wColliderTransform.rotation.z);			
+		Model.rotation = wColliderTransform.rotation * Quaternion.Euler( fwdAngle, wCollider.steerAngle, 0f);			
 	}
 
 	public void setLod(bool low){

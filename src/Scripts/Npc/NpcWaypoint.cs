@@ -43,6 +43,7 @@ public class NpcWaypoint : MonoBehaviour
 
         if(ReCheck)
         {
+            TrafficLightControlled = false;
             TrafficLightControl[] found = FindObjectsOfType<TrafficLightControl>();
             foreach (TrafficLightControl drawer in found)
             {

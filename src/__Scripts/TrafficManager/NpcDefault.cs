@@ -372,6 +372,8 @@ public class NpcDefault : MonoBehaviour
 		}
 		
 		// Center
+		frontMan = null;
+		frontManWaitForLight = frontManIsTurning = false;
 		if (Physics.Raycast(ScanFC.Origin.position,ScanFC.Origin.forward, out ScanFC.Hit, frontHitLength,(int)castAgainst)) {
 			// Validate
 			if (ScanFC.Hit.rigidbody) {
@@ -580,6 +582,7 @@ public class NpcDefault : MonoBehaviour
 							if (fResult.Count > 0) {
 								// Remove fallback condition
 								shouldFallback = false;
+								fallbackTarget = null;
 								
 								// Only 1 so return point
 								if (fResult.Count == 1) {
@@ -721,6 +724,7 @@ public class NpcDefault : MonoBehaviour
 			tChains.Add (head);
 			head = head.NextChainLink;
 		}
+		tChains.Add (head);
 		
 		// Find point in front only
 		foreach (NpcWaypoint nearst in tChains) {
