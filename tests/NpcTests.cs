@@ -42,6 +42,34 @@ public class NpcTests : MissionBase
 	}
 
 	[Fact]
+	public void AContactDuringADirectionSwitchHoldsTheScriptedCar()
+	{
+		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace("collectRange=\"3\" WaitTime=\"0\" OnArrival=\"0\"", "collectRange=\"3\" WaitTime=\"0\" OnArrival=\"1\"");
+		Play("load loader_w", "wait 2", "key I 0", "wait 3");
+		gpc = Object.FindObjectOfType<GamePlayControl>();
+		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
+		Transform first = Object.FindObjectsOfType<NpcStoogePoint>().First(p => p.autoID == 0).transform;
+		DriveTo(gpc.pTrans, -52f);
+		RunUntil(() => Vector3.Distance(npc.transform.position, first.position) <= 3f, 30f);
+		npc.contacted = true;
+		Play("wait 2");
+		Assert.Equal(NpcStooge.TaskCollection.Hold, npc.task);
+	}
+
+	[Fact]
+	public void AnIgnoredContactLeavesTheScriptedCarOnItsRoute()
+	{
+		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace("doOnContact=\"0\"", "doOnContact=\"4\"");
+		Play("load loader_w", "wait 2", "key I 0", "wait 3");
+		gpc = Object.FindObjectOfType<GamePlayControl>();
+		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
+		DriveTo(gpc.pTrans, -52f);
+		npc.contacted = true;
+		RunUntil(() => npc == null, 30f);
+		Assert.True(npc == null);
+	}
+
+	[Fact]
 	public void ABlinkerSwitchedFromLeftToRightLeavesTheLeftOff()
 	{
 		StartMission(0, 5);
@@ -107,10 +135,11 @@ public class NpcTests : MissionBase
 		Object.DestroyImmediate(Object.FindObjectOfType<TrafficLightControl>());
 		TrafficLight east = GameObject.Find("light_east").GetComponent<TrafficLight>();
 		east.State = TrafficLight.States.Stop;
-		NpcDefault follower = null;
-		RunUntil(() => (follower = Object.FindObjectsOfType<NpcDefault>().FirstOrDefault(n => n.frontManWaitForLight && n.myKmh < 1f)) != null, 90f);
+		NpcDefault waiting = null, follower = null;
+		RunUntil(() => (waiting = Object.FindObjectsOfType<NpcDefault>().FirstOrDefault(n => n.iWaitForLight && n.WpActive && n.WpActive.AssociatedTrafficLight == east && n.myKmh < 1f)) != null
+			&& (follower = Object.FindObjectsOfType<NpcDefault>().Where(n => n.frontManWaitForLight && n.myKmh < 1f).OrderBy(n => Vector3.Distance(n.transform.position, waiting.transform.position)).FirstOrDefault()) != null, 90f);
 		Assert.NotNull(follower);
-		Object.DestroyImmediate(Object.FindObjectsOfType<NpcDefault>().First(n => n.iWaitForLight && n.WpActive && n.WpActive.AssociatedTrafficLight == east).gameObject);
+		Object.DestroyImmediate(waiting.gameObject);
 		Play("wait 10");
 		Assert.True(follower.iWaitForLight);
 		Assert.InRange(follower.transform.position.x, 30f, 50f);
