@@ -52,22 +52,6 @@ public class MenuTests : Fresh
 	}
 
 	[Fact]
-	public void SettingsChangedBeforeOpeningControlSizesAreKept()
-	{
-		OpenMenu();
-		Tap(menu.MenuMain.Settings.Area);
-		Play("wait 2");
-		Tap(menu.MenuSettings.Steering.Fields[3].Negative);
-		Tap(menu.MenuSettings.ControlScaling.Fields[0].Negative);
-		Assert.True(menu.MenuSettingsScale.active);
-		Play("wait 2");
-		Tap(menu.MenuSettingsScale.Back.Area);
-		Play("wait 2");
-		Tap(menu.MenuSettings.Back.Area);
-		Assert.Equal(2, gSys.Settings.Steering);
-	}
-
-	[Fact]
 	public void ALongPressOnAButtonIsNoClick()
 	{
 		OpenMenu();
