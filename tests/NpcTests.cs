@@ -28,14 +28,23 @@ public class NpcTests : MissionBase
 		Assert.True(Vector3.Distance(car.transform.position, new Vector3(-25f, 0f, -30f)) < 3.5f);
 	}
 
-	[Fact]
-	public void AScriptedCarSwitchingDirectionAtAWaypointTargetsOnlyTheNextOne()
+	const string FirstWaypointForward = "collectRange=\"3\" WaitTime=\"0\" OnArrival=\"0\"", FirstWaypointReverse = "collectRange=\"3\" WaitTime=\"0\" OnArrival=\"1\"";
+
+	/// <summary>The Eco's sixth mission with a text of its file replaced, the player driven up so that its scripted car starts.</summary>
+	NpcStooge ScriptedCarOf(string text, string replacement)
 	{
-		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace("collectRange=\"3\" WaitTime=\"0\" OnArrival=\"0\"", "collectRange=\"3\" WaitTime=\"0\" OnArrival=\"1\"");
+		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace(text, replacement);
 		Play("load loader_w", "wait 2", "key I 0", "wait 3");
 		gpc = Object.FindObjectOfType<GamePlayControl>();
 		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
 		DriveTo(gpc.pTrans, -52f);
+		return npc;
+	}
+
+	[Fact]
+	public void AScriptedCarSwitchingDirectionAtAWaypointTargetsOnlyTheNextOne()
+	{
+		NpcStooge npc = ScriptedCarOf(FirstWaypointForward, FirstWaypointReverse);
 		RunUntil(() => npc.targetedWaypoint > 0, 30f);
 		Play("wait 0.3");
 		Assert.Equal(1, npc.targetedWaypoint);
@@ -44,12 +53,8 @@ public class NpcTests : MissionBase
 	[Fact]
 	public void AContactDuringADirectionSwitchHoldsTheScriptedCar()
 	{
-		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace("collectRange=\"3\" WaitTime=\"0\" OnArrival=\"0\"", "collectRange=\"3\" WaitTime=\"0\" OnArrival=\"1\"");
-		Play("load loader_w", "wait 2", "key I 0", "wait 3");
-		gpc = Object.FindObjectOfType<GamePlayControl>();
-		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
+		NpcStooge npc = ScriptedCarOf(FirstWaypointForward, FirstWaypointReverse);
 		Transform first = Object.FindObjectsOfType<NpcStoogePoint>().First(p => p.autoID == 0).transform;
-		DriveTo(gpc.pTrans, -52f);
 		RunUntil(() => Vector3.Distance(npc.transform.position, first.position) <= 3f, 30f);
 		npc.contacted = true;
 		Play("wait 2");
@@ -59,11 +64,7 @@ public class NpcTests : MissionBase
 	[Fact]
 	public void AnIgnoredContactLeavesTheScriptedCarOnItsRoute()
 	{
-		gSys.LoadInfo.MissionDef = ((TextAsset)Resources.Load("Missions/Car0/Mission5")).text.Replace("doOnContact=\"0\"", "doOnContact=\"4\"");
-		Play("load loader_w", "wait 2", "key I 0", "wait 3");
-		gpc = Object.FindObjectOfType<GamePlayControl>();
-		NpcStooge npc = Object.FindObjectOfType<NpcStooge>();
-		DriveTo(gpc.pTrans, -52f);
+		NpcStooge npc = ScriptedCarOf("doOnContact=\"0\"", "doOnContact=\"4\"");
 		npc.contacted = true;
 		RunUntil(() => npc == null, 30f);
 		Assert.True(npc == null);
