@@ -282,6 +282,16 @@ public class VehicleCamera : MonoBehaviour
       // Collision avoidance only in DefaultView (3) ############################################
       if (ClippingValues.enable && ViewMode == ViewModes.Default)
         this.avoidClip();
+      else if (ViewMode == ViewModes.Default)
+      {
+        if (trailerActive)
+          trailerViewCorrection();
+        DefaultViewData view = trailerActive ? TrailerView : DefaultView;
+        distance = view.Distance;
+        height = view.Height;
+        pitchAngle = view.Pitch;
+        fov = view.Fov;
+      }
 
       // Adjust FOV ###########################################################
       if (camera.fieldOfView != fov)

@@ -263,7 +263,7 @@ public class VehicleDriveControl : MonoBehaviour
 			PowerRegulation.Neutral = getPresetData(1);
 			
 			// Get used gears
-			int fwds = GetComponent<VPVehicleController>().gearbox.forwardGearRatios.Length;
+			int fwds = GetComponent<VPVehicleController>() ? GetComponent<VPVehicleController>().gearbox.forwardGearRatios.Length : PowerRegulation.Forward.Length;
 			PowerRegulation.Forward = new VehicleInfo.GearData[fwds];
 			
 			for(int i=0; i<fwds; i++) PowerRegulation.Forward[i] = getPresetData(2); 
