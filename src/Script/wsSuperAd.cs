@@ -76,9 +76,9 @@ public class wsSuperAd : MonoBehaviour{
 
 			if(!string.IsNullOrEmpty(linkLoc)){
 
-				var ls = gSys.FromAdCache(linkLoc);
+				var cached = gSys.FromAdCache(linkLoc);
 
-				if(ls.width < 100) // allow the next ad img to display
+				if(cached.width < 100) // allow the next ad img to display
 				{
 					var aTex = new WWW(caa + linkLoc);
 					yield return aTex;
@@ -90,10 +90,9 @@ public class wsSuperAd : MonoBehaviour{
 				}
 				else
 				{
-					createAdField(ls);
+					createAdField(cached);
 				}
 
-				ls = null;
 			}
 		}
 
@@ -112,7 +111,7 @@ public class wsSuperAd : MonoBehaviour{
 		var newAdField = new GameObject("sField");
 		newAdField.transform.parent = transform;
 		newAdField.transform.localScale = new Vector3(0f, 0f, 1f);
-		displayTex = newAdField.AddComponent<GUITexture>().guiTexture;
+		displayTex = newAdField.AddComponent<GUITexture>();
 		displayTex.texture = tex;
 
 		//---
@@ -157,8 +156,8 @@ public class wsSuperAd : MonoBehaviour{
 
 	Rect getAlignedRect(float w, float h){ // only accessible in smart mode
 
-		var wf = ((int)gSys.Info.SizeModeLegacy == 0) ? Mathf.Round(w / 2.15f) : ((gSys.Info.SizeModeLegacy == ScreenSizes.MD) ? Mathf.Round(w / 2.15f * 1.6f) : w);
-		var hf = ((int)gSys.Info.SizeModeLegacy == 0) ? Mathf.Round(h / 2.15f) : ((gSys.Info.SizeModeLegacy == ScreenSizes.MD) ? Mathf.Round(h / 2.15f * 1.6f) : h);
+		var wf = (gSys.Info.SizeModeLegacy == ScreenSizes.LD) ? Mathf.Round(w / 2.15f) : ((gSys.Info.SizeModeLegacy == ScreenSizes.MD) ? Mathf.Round(w / 2.15f * 1.6f) : w);
+		var hf = (gSys.Info.SizeModeLegacy == ScreenSizes.LD) ? Mathf.Round(h / 2.15f) : ((gSys.Info.SizeModeLegacy == ScreenSizes.MD) ? Mathf.Round(h / 2.15f * 1.6f) : h);
 
 		var xx = 0f;
 		var yy = 0f;

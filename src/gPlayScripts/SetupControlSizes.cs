@@ -34,19 +34,19 @@ public class SetupControlSizes : MonoBehaviour {
 		if(allowAction&&setable&&!requireLoad){
 			if(Input.GetMouseButtonUp(0)){
 				if(ButtonScaleButtons.Area.HitTest(Input.mousePosition)){
-					float chcb=ButtonScaleButtons.Area.pixelInset.width*0.3f;
+					float checkWidth=ButtonScaleButtons.Area.pixelInset.width*0.3f;
 					Rect trueArea=new Rect(axisToPixel(ButtonScaleButtons.transform.position.x,Screen.width,ButtonScaleButtons.Area.pixelInset.width*0.5f),axisToPixel(ButtonScaleButtons.transform.position.y,Screen.height,ButtonScaleButtons.Area.pixelInset.height*0.5f),ButtonScaleButtons.Area.pixelInset.width,ButtonScaleButtons.Area.pixelInset.height);
-					Rect checkButtonMinus=new Rect(trueArea.x,trueArea.y,chcb,trueArea.height);
-					Rect checkButtonPlus=new Rect(trueArea.x+(trueArea.width-chcb),trueArea.y,chcb,trueArea.height);
+					Rect checkButtonMinus=new Rect(trueArea.x,trueArea.y,checkWidth,trueArea.height);
+					Rect checkButtonPlus=new Rect(trueArea.x+(trueArea.width-checkWidth),trueArea.y,checkWidth,trueArea.height);
 					if(checkButtonMinus.Contains(Input.mousePosition))gSys.Settings.ControlButtonSize--;
 					else if(checkButtonPlus.Contains(Input.mousePosition))gSys.Settings.ControlButtonSize++;
 					ButtonScaleButtons.TextMsgReplace(gSys.Settings.ControlButtonSize>0?"+"+gSys.Settings.ControlButtonSize:gSys.Settings.ControlButtonSize.ToString());
 				}
 				if(ButtonScaleWheel.Area.HitTest(Input.mousePosition)){
-					float chcb=ButtonScaleWheel.Area.pixelInset.width*0.3f;
+					float checkWidth=ButtonScaleWheel.Area.pixelInset.width*0.3f;
 					Rect trueArea=new Rect(axisToPixel(ButtonScaleWheel.transform.position.x,Screen.width,ButtonScaleWheel.Area.pixelInset.width*0.5f),axisToPixel(ButtonScaleWheel.transform.position.y,Screen.height,ButtonScaleWheel.Area.pixelInset.height*0.5f),ButtonScaleWheel.Area.pixelInset.width,ButtonScaleWheel.Area.pixelInset.height);
-					Rect checkButtonMinus=new Rect(trueArea.x,trueArea.y,chcb,trueArea.height);
-					Rect checkButtonPlus=new Rect(trueArea.x+(trueArea.width-chcb),trueArea.y,chcb,trueArea.height);
+					Rect checkButtonMinus=new Rect(trueArea.x,trueArea.y,checkWidth,trueArea.height);
+					Rect checkButtonPlus=new Rect(trueArea.x+(trueArea.width-checkWidth),trueArea.y,checkWidth,trueArea.height);
 					if(checkButtonMinus.Contains(Input.mousePosition))gSys.Settings.ControlWheelSize--;
 					else if(checkButtonPlus.Contains(Input.mousePosition))gSys.Settings.ControlWheelSize++;
 					ButtonScaleWheel.TextMsgReplace(gSys.Settings.ControlWheelSize>0?"+"+gSys.Settings.ControlWheelSize:gSys.Settings.ControlWheelSize.ToString());
@@ -58,20 +58,20 @@ public class SetupControlSizes : MonoBehaviour {
 	void updateInterface(){
 		Vector2 screen=new Vector2(Screen.width,Screen.height);
 		float globalMul=gSys.Info.SizeMul;
-		int global=Mathf.FloorToInt(112f*globalMul)+Mathf.FloorToInt(6f*globalMul)*gSys.Settings.ControlButtonSize;
+		int buttonSize=Mathf.FloorToInt(112f*globalMul)+Mathf.FloorToInt(6f*globalMul)*gSys.Settings.ControlButtonSize;
 
-		Gas.pixelInset=rearrange(new Vector2(0.9f,0.45f),screen,global);
-		Brake.pixelInset=rearrange(new Vector2(0.75f,0.32f),screen,global);
-		Reverse.pixelInset=rearrange(new Vector2(0.9f,0.2f),screen,global);
+		Gas.pixelInset=rearrange(new Vector2(0.9f,0.45f),screen,buttonSize);
+		Brake.pixelInset=rearrange(new Vector2(0.75f,0.32f),screen,buttonSize);
+		Reverse.pixelInset=rearrange(new Vector2(0.9f,0.2f),screen,buttonSize);
 
 		Wheel.size=Mathf.FloorToInt(240f*globalMul)+Mathf.FloorToInt(6f*globalMul)*gSys.Settings.ControlWheelSize;
 		Wheel.placement=new Rect(Wheel.cornerOffset.x,screen.y-Wheel.size-Wheel.cornerOffset.y,Wheel.size,Wheel.size);
 		Wheel.texCenter=new Vector2(Wheel.placement.x+(Wheel.placement.width*0.5f),screen.y-Wheel.placement.y-(Wheel.placement.height*0.5f));
 
-		FastViewReset.pixelInset=rearrange(new Vector2(0.75f,0.4955f),screen,global);
+		FastViewReset.pixelInset=rearrange(new Vector2(0.75f,0.4955f),screen,buttonSize);
 		FastViewReset.pixelInset=sourceRelative(Brake.pixelInset,FastViewReset.pixelInset.height*0.775f);
 
-		FastViewSwitch.pixelInset=rearrange(new Vector2(0.75f,0.1475f),screen,global);
+		FastViewSwitch.pixelInset=rearrange(new Vector2(0.75f,0.1475f),screen,buttonSize);
 		FastViewSwitch.pixelInset=sourceRelative(Brake.pixelInset,-(FastViewSwitch.pixelInset.height*0.775f));
 	}
 	void OnGUI(){
@@ -92,13 +92,13 @@ public class SetupControlSizes : MonoBehaviour {
 
 		Vector2 screen=new Vector2(Screen.width,Screen.height);
 		float globalMul=gSys.Info.SizeMul;
-		int global=Mathf.FloorToInt(112f*globalMul)+Mathf.FloorToInt(6f*globalMul)*gSys.Settings.ControlButtonSize;
+		int buttonSize=Mathf.FloorToInt(112f*globalMul)+Mathf.FloorToInt(6f*globalMul)*gSys.Settings.ControlButtonSize;
 
-		Gas=buildButton("mKey_gas","UI/Controls/steer_forward",new Vector2(0.9f,0.45f),screen,global);
+		Gas=buildButton("mKey_gas","UI/Controls/steer_forward",new Vector2(0.9f,0.45f),screen,buttonSize);
 		loadedTex.Add(Gas);
-		Brake=buildButton("mKey_brake","UI/Controls/steer_brake",new Vector2(0.75f,0.32f),screen,global);
+		Brake=buildButton("mKey_brake","UI/Controls/steer_brake",new Vector2(0.75f,0.32f),screen,buttonSize);
 		loadedTex.Add(Brake);
-		Reverse=buildButton("mKey_reverse","UI/Controls/steer_reverse",new Vector2(0.9f,0.2f),screen,global);
+		Reverse=buildButton("mKey_reverse","UI/Controls/steer_reverse",new Vector2(0.9f,0.2f),screen,buttonSize);
 		loadedTex.Add(Reverse);
 
 		Wheel.texture=Resources.Load("UI/Controls/steer_wheel")as Texture2D;
@@ -111,10 +111,10 @@ public class SetupControlSizes : MonoBehaviour {
 		Wheel.draw=true;
 		Wheel.toSteerAngle=new Range(){Min=-450,Max=450};//hard code
 
-		FastViewReset=buildButton("mKey_camReset","UI/Controls/cam_reset",new Vector2(0.75f,0.4955f),screen,global);
+		FastViewReset=buildButton("mKey_camReset","UI/Controls/cam_reset",new Vector2(0.75f,0.4955f),screen,buttonSize);
 		FastViewReset.pixelInset=sourceRelative(Brake.pixelInset,FastViewReset.pixelInset.height*0.775f);
 		loadedTex.Add(FastViewReset);
-		FastViewSwitch=buildButton("mKey_camTop","UI/Controls/cam_top",new Vector2(0.75f,0.1475f),screen,global);
+		FastViewSwitch=buildButton("mKey_camTop","UI/Controls/cam_top",new Vector2(0.75f,0.1475f),screen,buttonSize);
 		FastViewSwitch.pixelInset=sourceRelative(Brake.pixelInset,-(FastViewSwitch.pixelInset.height*0.775f));
 		loadedTex.Add(FastViewSwitch);
 

@@ -82,7 +82,7 @@ public class UiButton : MonoBehaviour {
 		   setupButton();
 		}
 
-		my.position = (Visible == true) ? PosInside : PosOutside;
+		my.position = (Visible) ? PosInside : PosOutside;
 
 		// color support
 		if(UseColorToo)
@@ -103,14 +103,14 @@ public class UiButton : MonoBehaviour {
 			  //init the text as well, if set
 			  if(AttachedText.Node)
 			  {
-				 var baseFade = 1f * (Area.color.a * 2f);
+				 var baseFade = Area.color.a * 2f;
 				 AttachedText.Node.color = new Color(baseFade, baseFade, baseFade, baseFade);
 			  }
 
 			  //init the circle as well, if set
 			  if(AttachedCircle.Node)
 			  {
-				 var baseFade = 1f * (Area.color.a * 2f);
+				 var baseFade = Area.color.a * 2f;
 				 AttachedCircle.Node.CircleColor = new Color(baseFade, baseFade, baseFade, baseFade);
 			  }
 		   }
@@ -169,14 +169,14 @@ public class UiButton : MonoBehaviour {
 			 // update the text as well
 			 if(AttachedText.Node)
 			 {
-				var baseFade = 1f * (Area.color.a * 2f);
+				var baseFade = Area.color.a * 2f;
 				AttachedText.Node.color = new Color(baseFade, baseFade, baseFade, baseFade);
 			 }
 
 			 // update the circle as well
 			 if(AttachedCircle.Node)
 			 {
-				var baseFade = 1f * (Area.color.a * 2f);
+				var baseFade = Area.color.a * 2f;
 				AttachedCircle.Node.CircleColor = new Color(baseFade, baseFade, baseFade, baseFade);
 			 }
 		  }
@@ -210,9 +210,9 @@ public class UiButton : MonoBehaviour {
 	void syncActiveState()
 	{
 	   if(!Area) return;
-	   Area.enabled = (Area.color.a > 0.05f)? true : false;
-	   if(AttachedIcon.Node) { AttachedIcon.Node.enabled = (Area.color.a > 0.05f)? true : false; }
-	   if(AttachedText.Node) { AttachedText.Node.enabled = (AttachedText.Node.color.a > 0.05f)? true : false; }
+	   Area.enabled = Area.color.a > 0.05f;
+	   if(AttachedIcon.Node) { AttachedIcon.Node.enabled = Area.color.a > 0.05f; }
+	   if(AttachedText.Node) { AttachedText.Node.enabled = AttachedText.Node.color.a > 0.05f; }
 	}
 
 	void setupButton()

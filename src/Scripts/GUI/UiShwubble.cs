@@ -46,20 +46,20 @@ public class UiShwubble : MonoBehaviour
 		TravelDuration = Mathf.Clamp(TravelDuration, 0.001f, 10f);
 		useOffset = StartingOffset > 0;
 		if (ActualPositionIsTarget)
-			TargetPosition = ((int)AlongAxis == 0) ? my.position.x : my.position.y;
+			TargetPosition = (AlongAxis == ShwubbleAxis.Horizontal) ? my.position.x : my.position.y;
 
 		if (AnimateLocal)
 		{
-			float factor = ((int)AlongAxis == 0) ? ((transform.transform.parent) ? transform.transform.parent.position.x : 0f) : ((transform.transform.parent) ? transform.transform.parent.position.y : 0f);
+			float factor = (AlongAxis == ShwubbleAxis.Horizontal) ? ((transform.parent) ? transform.parent.position.x : 0f) : ((transform.parent) ? transform.parent.position.y : 0f);
 			StartPosition += factor;
 			if (!ActualPositionIsTarget)
 				TargetPosition += factor;
 		}
 
-		if ((int)AlongAxis == 0)
-			transform.transform.position = new Vector3(StartPosition, my.position.y, my.position.z);
+		if (AlongAxis == ShwubbleAxis.Horizontal)
+			transform.position = new Vector3(StartPosition, my.position.y, my.position.z);
 		else
-			transform.transform.position = new Vector3(my.position.x, StartPosition, my.position.z);
+			transform.position = new Vector3(my.position.x, StartPosition, my.position.z);
 
 		if (DestroyOnTarget || AutomaticStart)
 			StartCoroutine(shwubble(StartPosition, TargetPosition, true));
@@ -73,7 +73,7 @@ public class UiShwubble : MonoBehaviour
 		FinalPos = false;
 		if (!isShwubbling)
 		{
-			float from = ((int)AlongAxis == 0) ? transform.position.x : transform.position.y;
+			float from = (AlongAxis == ShwubbleAxis.Horizontal) ? transform.position.x : transform.position.y;
 			StartCoroutine(shwubble(from, TargetPosition, true));
 		}
 		else
@@ -92,7 +92,7 @@ public class UiShwubble : MonoBehaviour
 		FinalPos = false;
 		if (!isShwubbling)
 		{
-			float from = ((int)AlongAxis == 0) ? transform.position.x : transform.position.y;
+			float from = (AlongAxis == ShwubbleAxis.Horizontal) ? transform.position.x : transform.position.y;
 			StartCoroutine(shwubble(from, StartPosition, false));
 		}
 		else
@@ -113,7 +113,7 @@ public class UiShwubble : MonoBehaviour
 		for (;isShwubbling;)
 			yield return new WaitForEndOfFrame();
 
-		float from = ((int)AlongAxis == 0) ? transform.position.x : transform.position.y;
+		float from = (AlongAxis == ShwubbleAxis.Horizontal) ? transform.position.x : transform.position.y;
 		if (queueOrderDir)
 			StartCoroutine(shwubble(from, TargetPosition, true));
 		else
@@ -139,16 +139,16 @@ public class UiShwubble : MonoBehaviour
 		while (lerp < 1f)
 		{
 			lerp = (Time.time - timeStamp) / TravelDuration;
-			if ((int)AlongAxis == 0)
-				transform.transform.position = new Vector3(Mathf.Lerp(from, to, lerp), my.position.y, my.position.z);
+			if (AlongAxis == ShwubbleAxis.Horizontal)
+				transform.position = new Vector3(Mathf.Lerp(from, to, lerp), my.position.y, my.position.z);
 			else
-				transform.transform.position = new Vector3(my.position.x, Mathf.Lerp(from, to, lerp), my.position.z);
+				transform.position = new Vector3(my.position.x, Mathf.Lerp(from, to, lerp), my.position.z);
 			yield return new WaitForEndOfFrame();
 		}
-		if ((int)AlongAxis == 0)
-			transform.transform.position = new Vector3(to, my.position.y, my.position.z);
+		if (AlongAxis == ShwubbleAxis.Horizontal)
+			transform.position = new Vector3(to, my.position.y, my.position.z);
 		else
-			transform.transform.position = new Vector3(my.position.x, to, my.position.z);
+			transform.position = new Vector3(my.position.x, to, my.position.z);
 
 		if (useOffset && OffsetOnce)
 			useOffset = false;

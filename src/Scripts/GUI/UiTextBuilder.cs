@@ -68,49 +68,49 @@ public class UiTextBuilder : MonoBehaviour
 	private void Awake()
 	{
 		element = guiText;
-		string unityObject;
+		string sizeSuffix;
 		if (!IsDynamicFont)
 		{
 			switch (gSys.Info.SizeModeLegacy)
 			{
-				case ScreenSizes.LD: unityObject = "_LD"; break;
+				case ScreenSizes.LD: sizeSuffix = "_LD"; break;
 				case ScreenSizes.MD:
-					unityObject = (AdoptToSize == AdoptSizeMode.LdMdHd) ? "_MD" : "_LD";
+					sizeSuffix = (AdoptToSize == AdoptSizeMode.LdMdHd) ? "_MD" : "_LD";
 					break;
 				case ScreenSizes.HD:
-					unityObject = (AdoptToSize == AdoptSizeMode.Ld) ? "_LD" : "_HD";
+					sizeSuffix = (AdoptToSize == AdoptSizeMode.Ld) ? "_LD" : "_HD";
 					break;
-				default: unityObject = "_LD"; break;
+				default: sizeSuffix = "_LD"; break;
 			}
 		}
 		else
-			unityObject = string.Empty;
+			sizeSuffix = string.Empty;
 
-		string path = "UI/" + ((SubPath.Length > 0) ? SubPath + "/" : string.Empty) + FontName + unityObject;
+		string path = "UI/" + ((SubPath.Length > 0) ? SubPath + "/" : string.Empty) + FontName + sizeSuffix;
 
-		Font getFont = Resources.Load(path, typeof(Font)) as Font;
+		Font font = Resources.Load(path, typeof(Font)) as Font;
 
-		float goSize = 0f;
+		float fontSize = 0f;
 		if (IsDynamicFont)
 		{
 			switch (gSys.Info.SizeModeLegacy)
 			{
 				case ScreenSizes.LD:
-					goSize = SmallestSize * SizeConversionFactor.LD;
+					fontSize = SmallestSize * SizeConversionFactor.LD;
 					break;
 				case ScreenSizes.MD:
-					goSize = (AdoptToSize == AdoptSizeMode.LdMdHd) ? SmallestSize * SizeConversionFactor.MD : SmallestSize * SizeConversionFactor.LD;
+					fontSize = (AdoptToSize == AdoptSizeMode.LdMdHd) ? SmallestSize * SizeConversionFactor.MD : SmallestSize * SizeConversionFactor.LD;
 					break;
 				case ScreenSizes.HD:
-					goSize = (AdoptToSize == AdoptSizeMode.Ld) ? SmallestSize * SizeConversionFactor.LD : SmallestSize * SizeConversionFactor.HD;
+					fontSize = (AdoptToSize == AdoptSizeMode.Ld) ? SmallestSize * SizeConversionFactor.LD : SmallestSize * SizeConversionFactor.HD;
 					break;
-				default: goSize = SmallestSize * SizeConversionFactor.LD; break;
+				default: fontSize = SmallestSize * SizeConversionFactor.LD; break;
 			}
 		}
 
-		element.font = getFont;
-		element.material = getFont.material;
-		element.fontSize = (IsDynamicFont) ? Mathf.RoundToInt(goSize) : 0;
+		element.font = font;
+		element.material = font.material;
+		element.fontSize = (IsDynamicFont) ? Mathf.RoundToInt(fontSize) : 0;
 
 		if (RemoveComponent)
 			Destroy(this);

@@ -75,23 +75,23 @@ public class UiTextureBuilder : MonoBehaviour
 	private void Awake()
 	{
 		my = guiTexture;
-		string unityObject;
+		string sizeSuffix;
 		if (Capable == Capabilities.Low || Capable == Capabilities.LowHigh || Capable == Capabilities.LowMedHigh)
 		{
 			switch (gSys.Info.SizeModeLegacy)
 			{
-				case ScreenSizes.LD: unityObject = "_LD"; break;
+				case ScreenSizes.LD: sizeSuffix = "_LD"; break;
 				case ScreenSizes.MD:
-					unityObject = (Capable == Capabilities.LowMedHigh) ? "_MD" : "_LD";
+					sizeSuffix = (Capable == Capabilities.LowMedHigh) ? "_MD" : "_LD";
 					break;
 				case ScreenSizes.HD:
-					unityObject = (Capable == Capabilities.Low) ? "_LD" : "_HD";
+					sizeSuffix = (Capable == Capabilities.Low) ? "_LD" : "_HD";
 					break;
-				default: unityObject = "_LD"; break;
+				default: sizeSuffix = "_LD"; break;
 			}
 		}
 		else
-			unityObject = string.Empty;
+			sizeSuffix = string.Empty;
 
 		string languageExtention;
 		
@@ -105,7 +105,7 @@ public class UiTextureBuilder : MonoBehaviour
 		else
 			languageExtention = string.Empty;
 		
-		string path = "UI/" + ((SubPath.Length > 0) ? SubPath + "/" : string.Empty) + TexName + unityObject + languageExtention;
+		string path = "UI/" + ((SubPath.Length > 0) ? SubPath + "/" : string.Empty) + TexName + sizeSuffix + languageExtention;
 
 		my.texture = Resources.Load(path, typeof(Texture2D)) as Texture2D;
 		if (my.texture == null)
