@@ -84,7 +84,7 @@ public class TrafficControlCenter : MonoBehaviour {
 		{
 			if(Prewarm && PrewarmCount > 0)
 			{
-				if(PrewarmPoints.Count >= PrewarmCount && PrewarmCount <= PrewarmPoints.Count)
+				if(PrewarmPoints.Count >= PrewarmCount)
 				{
 					spawingInProgress = true;
 					StartCoroutine(prewarmNow());
@@ -190,21 +190,19 @@ public class TrafficControlCenter : MonoBehaviour {
 	
 	private bool areaOk(Vector3 pos, Vector3 forward)
 	{
-		bool ok = 	!Physics.Raycast(pos + Vector3.up, forward, 4f) &&
-					!Physics.Raycast(pos + Vector3.up, -forward, 6f) &&
-					!Physics.Raycast(pos + Vector3.up*4f, Vector3.down, 3f);
-
-		return ok;
+		return 	!Physics.Raycast(pos + Vector3.up, forward, 4f) &&
+				!Physics.Raycast(pos + Vector3.up, -forward, 6f) &&
+				!Physics.Raycast(pos + Vector3.up*4f, Vector3.down, 3f);
 	}
 	
 	private GameObject randomCar()
 	{
-		int ch = Random.Range(0, 1000);
+		int roll = Random.Range(0, 1000);
 		int selCar = 0;
 		
 		for (int i = 0; i < availableCars.Length; i++)
 		{
-			if(ch >= availableCars[i].chance.x && ch < availableCars[i].chance.y)
+			if(roll >= availableCars[i].chance.x && roll < availableCars[i].chance.y)
 			{
 				selCar = i;
 				break;
@@ -276,13 +274,11 @@ public class TrafficControlCenter : MonoBehaviour {
 				if(Physics.Raycast(r, out hit, 2f))
 				{
 					at = new AbstractTransform();
-					AbstractTransform temp = at;
-					temp.PosH = hit.point.x;
-					temp.PosGround = hit.point.y;
-					temp.PosV = hit.point.z;
-					temp.Orientation = Mathf.RoundToInt(GetPointFrom.eulerAngles.y);
+					at.PosH = hit.point.x;
+					at.PosGround = hit.point.y;
+					at.PosV = hit.point.z;
+					at.Orientation = Mathf.RoundToInt(GetPointFrom.eulerAngles.y);
 					
-					at = temp;
 					PrewarmPoints.Add(at);
 				}
 				else

@@ -14,19 +14,19 @@ public class TrafficLightControl : MonoBehaviour {
 	
 		if(!useThirdDirection)
 		{
-			int cb = Random.Range(0, 100);
+			int roll = Random.Range(0, 100);
 			
-			StartCoroutine(dualDirectionControl(cb < 50 ? vLight : hLight, cb < 50 ? hLight : vLight));
+			StartCoroutine(dualDirectionControl(roll < 50 ? vLight : hLight, roll < 50 ? hLight : vLight));
 		}
 		else
 		{
-			int cb = Random.Range(0, 100);
+			int roll = Random.Range(0, 100);
 			
-			if(cb < 30)
+			if(roll < 30)
 			{
 				StartCoroutine(threeDirectionControl(vLight, hLight, tLight));
 			}
-			else if(cb >= 30 && cb < 60)
+			else if(roll >= 30 && roll < 60)
 			{
 				StartCoroutine(threeDirectionControl(hLight, vLight, tLight));
 			}

@@ -23,7 +23,7 @@ public class NpcWheel : MonoBehaviour {
 	Transform wColliderTransform;
 	Vector3 center;
 	Mesh origMesh;
-	MeshFilter mInput;
+	MeshFilter meshFilter;
 	[HideInInspector] public Material matHi;
 	[HideInInspector] public Material matLo;
 
@@ -32,8 +32,8 @@ public class NpcWheel : MonoBehaviour {
 		wCollider = GetComponent<WheelCollider>();
 		wColliderTransform = wCollider.transform;
 		avgSuspensionDist = wCollider.suspensionDistance * 0.5f;
-		mInput = Model.GetComponent<MeshFilter>();
-		origMesh = mInput.mesh;
+		meshFilter = Model.GetComponent<MeshFilter>();
+		origMesh = meshFilter.mesh;
 
 		// getting a current material reference.
 		matHi = Model.renderer.sharedMaterial;
@@ -74,10 +74,10 @@ public class NpcWheel : MonoBehaviour {
 
 		if(LodMesh){
 			if(low){
-				mInput.mesh = LodMesh;
+				meshFilter.mesh = LodMesh;
 				Model.renderer.sharedMaterial = matLo;
 			}else{
-				mInput.mesh = origMesh;
+				meshFilter.mesh = origMesh;
 				Model.renderer.sharedMaterial = matHi;
 			}
 		}

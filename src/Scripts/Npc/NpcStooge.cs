@@ -190,7 +190,7 @@ public class NpcStooge : MonoBehaviour
 
         // Take our chassies direction and compare it to the NPC asked waypoint. The Deviation shows us the needed steering value.
         //  -> Reverse driving needs to subtract 180deg of the current y-rotation.
-        float Dev = (int)task == 0 ? myChassie.rotation.eulerAngles.y : myChassie.rotation.eulerAngles.y - 180;   
+        float Dev = task == TaskCollection.DriveFwd ? myChassie.rotation.eulerAngles.y : myChassie.rotation.eulerAngles.y - 180;   
         Dev = Mathf.DeltaAngle(Dev, navi.rotation.eulerAngles.y);   
         return Dev;
     }

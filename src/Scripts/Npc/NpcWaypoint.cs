@@ -36,32 +36,32 @@ public class NpcWaypoint : MonoBehaviour
 
     void OnDrawGizmos()
 	{
-		Vector3 TurnIconHeight = transform.position + Vector3.up*0.1f;
+		Vector3 iconPosition = transform.position + Vector3.up*0.1f;
 		
         Gizmos.color = new Color(1, 1, 1, 0.5f);
-		Gizmos.DrawWireSphere (TurnIconHeight, PassingRadius);
+		Gizmos.DrawWireSphere (iconPosition, PassingRadius);
 
         if(ReCheck)
         {
             TrafficLightControlled = false;
             TrafficLightControl[] found = FindObjectsOfType<TrafficLightControl>();
-            foreach (TrafficLightControl drawer in found)
+            foreach (TrafficLightControl control in found)
             {
-                foreach (TrafficLight light in drawer.hLight)
+                foreach (TrafficLight light in control.hLight)
                 {
                     if (System.Array.IndexOf(light.ConnectedWaypoints, this) != -1)
                     {
                         TrafficLightControlled = true;
                     }
                 }
-                foreach (TrafficLight light in drawer.vLight)
+                foreach (TrafficLight light in control.vLight)
                 {
                     if (System.Array.IndexOf(light.ConnectedWaypoints, this) != -1)
                     {
                         TrafficLightControlled = true;
                     }
                 }
-                foreach (TrafficLight light in drawer.tLight)
+                foreach (TrafficLight light in control.tLight)
                 {
                     if (System.Array.IndexOf(light.ConnectedWaypoints, this) != -1)
                     {
@@ -81,9 +81,9 @@ public class NpcWaypoint : MonoBehaviour
 
         if (NextChainLink != null && LastChainLink == null)
         {
-            Gizmos.DrawIcon(TurnIconHeight, TrafficLightControlled ? "gizmo_waypoint_chain_start_tl" : "gizmo_waypoint_chain_start", true);
+            Gizmos.DrawIcon(iconPosition, TrafficLightControlled ? "gizmo_waypoint_chain_start_tl" : "gizmo_waypoint_chain_start", true);
             Gizmos.color = Vertical ? Color.magenta : Color.cyan;
-            Gizmos.DrawLine(TurnIconHeight, NextChainLink.transform.position + Vector3.up * .5f);
+            Gizmos.DrawLine(iconPosition, NextChainLink.transform.position + Vector3.up * .5f);
 
             if (removeHere)
             {
@@ -94,12 +94,12 @@ public class NpcWaypoint : MonoBehaviour
         else if (NextChainLink == null && LastChainLink != null)
         {
             if(!removeHere)
-            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint_chain_end", true); }
+            { Gizmos.DrawIcon(iconPosition, "gizmo_waypoint_chain_end", true); }
             else
-            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint_kill", true); }
+            { Gizmos.DrawIcon(iconPosition, "gizmo_waypoint_kill", true); }
 
             Gizmos.color = Color.red;
-            Gizmos.DrawLine (TurnIconHeight, LastChainLink.transform.position + Vector3.up * .5f);
+            Gizmos.DrawLine (iconPosition, LastChainLink.transform.position + Vector3.up * .5f);
 
             if(TrafficLightControlled || TurnPoint)
             {
@@ -110,9 +110,9 @@ public class NpcWaypoint : MonoBehaviour
         }
         else if (NextChainLink != null && LastChainLink != null)
         {
-            Gizmos.DrawIcon(TurnIconHeight, TrafficLightControlled ? "gizmo_waypoint_chain_tl" : "gizmo_waypoint_chain", true);
+            Gizmos.DrawIcon(iconPosition, TrafficLightControlled ? "gizmo_waypoint_chain_tl" : "gizmo_waypoint_chain", true);
             Gizmos.color = Vertical ? Color.magenta : Color.cyan;
-            Gizmos.DrawLine(TurnIconHeight, NextChainLink.transform.position + Vector3.up * .5f);
+            Gizmos.DrawLine(iconPosition, NextChainLink.transform.position + Vector3.up * .5f);
 
             if (removeHere)
             {
@@ -123,9 +123,9 @@ public class NpcWaypoint : MonoBehaviour
         else
         {
             if(!removeHere)
-            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint", true); }
+            { Gizmos.DrawIcon(iconPosition, "gizmo_waypoint", true); }
             else
-            { Gizmos.DrawIcon(TurnIconHeight, "gizmo_waypoint_kill", true); }
+            { Gizmos.DrawIcon(iconPosition, "gizmo_waypoint_kill", true); }
         }
     }
 }

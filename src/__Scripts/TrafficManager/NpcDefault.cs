@@ -336,7 +336,7 @@ public class NpcDefault : MonoBehaviour
 	// raycast distance detection;
 	void frontalHitDistanceCalculation(){
 		// Left
-		if (Physics.Raycast(ScanFL.Origin.position, ScanFL.Origin.forward, out ScanFL.Hit, frontHitLength,(int)castAgainst)) {
+		if (Physics.Raycast(ScanFL.Origin.position, ScanFL.Origin.forward, out ScanFL.Hit, frontHitLength,castAgainst)) {
 			// Validate
 			if (ScanFL.Hit.rigidbody) {
 				// Orientation check for each ray
@@ -354,7 +354,7 @@ public class NpcDefault : MonoBehaviour
 		}
 		
 		// Right
-		if (Physics.Raycast(ScanFR.Origin.position,ScanFR.Origin.forward, out ScanFR.Hit, frontHitLength,(int)castAgainst)) {
+		if (Physics.Raycast(ScanFR.Origin.position,ScanFR.Origin.forward, out ScanFR.Hit, frontHitLength,castAgainst)) {
 			// Validate
 			if (ScanFR.Hit.rigidbody) {
 				// Orientation check for each ray
@@ -374,7 +374,7 @@ public class NpcDefault : MonoBehaviour
 		// Center
 		frontMan = null;
 		frontManWaitForLight = frontManIsTurning = false;
-		if (Physics.Raycast(ScanFC.Origin.position,ScanFC.Origin.forward, out ScanFC.Hit, frontHitLength,(int)castAgainst)) {
+		if (Physics.Raycast(ScanFC.Origin.position,ScanFC.Origin.forward, out ScanFC.Hit, frontHitLength,castAgainst)) {
 			// Validate
 			if (ScanFC.Hit.rigidbody) {
 				// Orientation check for each ray
@@ -455,7 +455,7 @@ public class NpcDefault : MonoBehaviour
 			myFx.BlinkMode = NpcFx.BlinkModes.None;
 		}
 
-		return (overturnTime > 3 || (contactTime + unknownCaseTime) > 10 || removeImmediate || my.transform.position.y < -2);
+		return (overturnTime > 3 || (contactTime + unknownCaseTime) > 10 || removeImmediate || my.position.y < -2);
 	}
 
 	void OnCollisionEnter(Collision collInfo) {
@@ -741,9 +741,8 @@ public class NpcDefault : MonoBehaviour
 	Vector3 FallbackVector(){
 		// Check and create
 		if (!fallbackTarget) {
-			List <Transform> fallbackCandidate = new List <Transform>();
 			// Get reference from tcc data instead 'allWaypoints'
-			fallbackCandidate = tcc.allWaypoints;
+			List <Transform> fallbackCandidate = tcc.allWaypoints;
 			
 			
 			// Activate blink to allow the driver <OMG> is trying to fix..

@@ -238,10 +238,9 @@ public class NpcEngine : MonoBehaviour
 
 	private float velo2Kmh()
 	{
-		var localVelocityX = Mathf.Abs(transform.InverseTransformDirection(GetComponent<Rigidbody>().velocity).z);
-		var local2Kmh = localVelocityX * 3.6f;
+		var forwardSpeed = Mathf.Abs(transform.InverseTransformDirection(GetComponent<Rigidbody>().velocity).z);
 
-		return local2Kmh;
+		return forwardSpeed * 3.6f;
 	}
 
 	#endregion

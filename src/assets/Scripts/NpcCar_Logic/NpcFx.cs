@@ -31,7 +31,7 @@ public class NpcFx : MonoBehaviour
 	[HideInInspector]
 	public bool forceOff;
 
-	private NpcEngine e;
+	private NpcEngine myEngine;
 	private int blinkRun;
 
 	#endregion
@@ -40,7 +40,7 @@ public class NpcFx : MonoBehaviour
 
 	private void Start()
 	{
-		e = GetComponent<NpcEngine>();
+		myEngine = GetComponent<NpcEngine>();
 	}
 
 	#endregion
@@ -51,16 +51,16 @@ public class NpcFx : MonoBehaviour
 	{
 		if (!forceOff)
 		{
-			if (e.Brake >= .1f && !brake)
+			if (myEngine.Brake >= .1f && !brake)
 				brake = BrakeLights.enabled = true;
-			else if (e.Brake < .1f && brake)
+			else if (myEngine.Brake < .1f && brake)
 				brake = BrakeLights.enabled = false;
 
 			if (ReverseLights)
 			{
-				if (e.Reverse && !reverse)
+				if (myEngine.Reverse && !reverse)
 					reverse = ReverseLights.enabled = true;
-				else if (!e.Reverse && reverse)
+				else if (!myEngine.Reverse && reverse)
 					reverse = ReverseLights.enabled = false;
 			}
 		}

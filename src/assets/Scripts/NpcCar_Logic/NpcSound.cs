@@ -43,7 +43,7 @@ public class NpcSound : MonoBehaviour
 	public NpcCarAudio Startup;
 	public NpcCarAudio Shutdown;
 	private float kmh;
-	private NpcEngine cc;
+	private NpcEngine myEngine;
 	private NpcFx fx;
 	private float fadeIn = 1f;
 
@@ -54,8 +54,8 @@ public class NpcSound : MonoBehaviour
 	// Use this for initialization
 	private void Start()
 	{
-		cc = GetComponent<NpcEngine>();
-		fx = GetComponent<NpcFx>() ? GetComponent<NpcFx>() : null;
+		myEngine = GetComponent<NpcEngine>();
+		fx = GetComponent<NpcFx>();
 
 		Engine.source.Play();
 		Rolling.source.Play();
@@ -68,21 +68,21 @@ public class NpcSound : MonoBehaviour
 
 	private void Update()
 	{
-		kmh = cc.Kmh;
+		kmh = myEngine.Kmh;
 
 		if (fadeIn > 0f)
 			fadeIn -= Time.deltaTime;
 		else fadeIn = 0f;
 		Engine.source.volume = EngineVolume.Evaluate(kmh) * Engine.volume - fadeIn;
-		Engine.source.pitch = Engine.PitchRange.GetRangeValue(cc.RpmRange.Convert01(cc.RpmDerived));
+		Engine.source.pitch = Engine.PitchRange.GetRangeValue(myEngine.RpmRange.Convert01(myEngine.RpmDerived));
 
 		Rolling.source.volume = Mathf.Clamp(kmh / 40f, Rolling.VolumeRange.x, Rolling.VolumeRange.y) - fadeIn;
 		Rolling.source.pitch = RollingPitch.Evaluate(kmh);
 
-		if (cc.Brake > .5f)
+		if (myEngine.Brake > .5f)
 		{
 			if (!Brake.source.isPlaying) Brake.source.Play();
-			Brake.source.volume = Mathf.Clamp(cc.Brake * Mathf.Clamp01(kmh / 20f), 0, Brake.volume) - fadeIn;
+			Brake.source.volume = Mathf.Clamp(myEngine.Brake * Mathf.Clamp01(kmh / 20f), 0, Brake.volume) - fadeIn;
 		}
 		else if (Brake.source.volume > 0)
 		{
