@@ -246,7 +246,7 @@ public class MenuController : MonoBehaviour
             if (cm.IsHeldDown && !MenuAbout.DBB.Visible)
             {
                 dbFac += Time.deltaTime;
-                gSys.Info.DoRS = MenuAbout.DBB.Visible = dbFac > 15;
+                gSys.Info.DoReset = MenuAbout.DBB.Visible = dbFac > 15;
             }
             else dbFac = 0;
         }

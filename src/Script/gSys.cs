@@ -67,15 +67,15 @@ public static class gSys
 
     private static Texture2D fromPhysicalCache(string fileTag)
     {
-        var tempCache = Application.persistentDataPath;
+        var cacheDir = Application.persistentDataPath;
 
-        var tempPath = tempCache + "/" + fileTag + ".jpg";
+        var cachePath = cacheDir + "/" + fileTag + ".jpg";
 
         var cacheFile = new Texture2D(2, 2);
 
-        if (fileTag.Length == 5 && Directory.Exists(tempCache) && File.Exists(tempPath))
+        if (fileTag.Length == 5 && Directory.Exists(cacheDir) && File.Exists(cachePath))
         {
-            cacheFile.LoadImage(File.ReadAllBytes(tempPath));
+            cacheFile.LoadImage(File.ReadAllBytes(cachePath));
         }
 
         return cacheFile;
@@ -84,7 +84,7 @@ public static class gSys
 
     private static void toPhysicalCache(WWW loadedFile)
     {
-        var tempCache = Application.persistentDataPath;
+        var cacheDir = Application.persistentDataPath;
         var fileTag = urlToFileTag(loadedFile.url);
 
         //
@@ -93,7 +93,7 @@ public static class gSys
         //  - Cache directory exists
         //
 
-        if (fileTag.Length != 5 || !Directory.Exists(tempCache))
+        if (fileTag.Length != 5 || !Directory.Exists(cacheDir))
         {
             return;
         }
@@ -107,7 +107,7 @@ public static class gSys
         var cacheToOverwrite = string.Empty;
         var texFile = loadedFile.texture;
 
-        var cacheFiles = Directory.GetFiles(tempCache, "*.jpg", SearchOption.TopDirectoryOnly);
+        var cacheFiles = Directory.GetFiles(cacheDir, "*.jpg", SearchOption.TopDirectoryOnly);
 
         for (int i = 0, len = cacheFiles.Length; i < len; i++)
         {
@@ -146,20 +146,17 @@ public static class gSys
             {
                 if (cacheToOverwrite.Length == 5)
                 {
-                    File.WriteAllBytes(tempCache + "/" + cacheToOverwrite + ".jpg", imgData);
+                    File.WriteAllBytes(cacheDir + "/" + cacheToOverwrite + ".jpg", imgData);
 
-                    File.Move(tempCache + "/" + cacheToOverwrite + ".jpg", tempCache + "/" + fileTag + ".jpg");
+                    File.Move(cacheDir + "/" + cacheToOverwrite + ".jpg", cacheDir + "/" + fileTag + ".jpg");
                 }
                 else
                 {
-                    File.WriteAllBytes(tempCache + "/" + fileTag + ".jpg", imgData);
+                    File.WriteAllBytes(cacheDir + "/" + fileTag + ".jpg", imgData);
                 }
             }
-
-            imgData = null;
         }
         UnityEngine.Object.Destroy(texFile);
-        texFile = null;
     }
 
     #endregion
@@ -236,7 +233,7 @@ public static class gSys
         private static Themes theme;
         private static int mission;
         private static string missionDef = string.Empty;
-        private static int amac;
+        private static int missionsSinceVideoAd;
         private static int lastLvTime;
 
         public static int Car
@@ -263,10 +260,10 @@ public static class gSys
             set { missionDef = value; }
         }
 
-        public static int AmAc
+        public static int MissionsSinceVideoAd
         {
-            get { return amac; }
-            set { amac = Mathf.Clamp(value, 0, 8); }
+            get { return missionsSinceVideoAd; }
+            set { missionsSinceVideoAd = Mathf.Clamp(value, 0, 8); }
         }
 
         public static int LastLvTime
@@ -351,7 +348,7 @@ public static class gSys
     {
         private static string language = string.Empty;
         private static int backLink;
-        private static bool doRS;
+        private static bool doReset;
 
         public static int MasterVersion
         {
@@ -443,10 +440,10 @@ public static class gSys
         }
 
 
-        public static bool DoRS
+        public static bool DoReset
         {
-            get { return doRS; }
-            set { doRS = value; }
+            get { return doReset; }
+            set { doReset = value; }
         }
 
 

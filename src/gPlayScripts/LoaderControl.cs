@@ -3,7 +3,7 @@ using MissionFormat;
 
 // The loader scenes, behind RTLoader's overlay: "loader_s" and "loader_m" build the progress registry (gReg.AccInfo) from the
 // mission files and the saved records, and open the menu; "loader_s", the way in from scene 0 that RESET PROGRESS reloads,
-// first clears that progress when the reset was revealed in About (gSys.Info.DoRS), any other build drops the reset;
+// first clears that progress when the reset was revealed in About (gSys.Info.DoReset), any other build drops the reset;
 // "loader_t" opens the tutorial, "loader_w" the world of the chosen theme
 public class LoaderControl : MonoBehaviour {
 	RTLoader rl;
@@ -29,7 +29,7 @@ public class LoaderControl : MonoBehaviour {
 			for(int i=0;i<car.MissionInfo.Length;i++){
 				reader.Info=new InfoBlock();
 				reader.ReadFromFile(((TextAsset)Resources.Load("Missions/Car"+c+"/Mission"+i)).text);
-				if(gSys.Info.DoRS&&Application.loadedLevelName=="loader_s"){//reset asked for in About
+				if(gSys.Info.DoReset&&Application.loadedLevelName=="loader_s"){//reset asked for in About
 					PlayerPrefs.DeleteKey(reader.Info.SvHash);
 					PlayerPrefs.DeleteKey(reader.Info.AvHash);
 				}
@@ -46,7 +46,7 @@ public class LoaderControl : MonoBehaviour {
 			acc.PointsTotal+=car.PointsTotal;
 			acc.PointsCurrent+=car.PointsCurrent;
 		}
-		gSys.Info.DoRS=false;
+		gSys.Info.DoReset=false;
 		Destroy(reader.gameObject);
 		gReg.AccInfo=acc;
 	}

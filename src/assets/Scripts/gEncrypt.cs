@@ -186,13 +186,13 @@ public static class gEncrypt
     public static string ToDB(this string input)
     {
         if (input.Length == 0) return string.Empty;
-        return (input.tb6().tb6());
+        return (input.toBase64().toBase64());
     }
 
     public static string FromDB(this string source)
     {
         if (source.Length == 0) return string.Empty;
-		return source.fb6().fb6();
+		return source.fromBase64().fromBase64();
     }
 
     public static string ToMMSSMS(this float source)
@@ -392,14 +392,14 @@ public static class gEncrypt
 		return (new msvgFormat() { t = timeCode, r = rankCode } );
 	}
 
-	private static string tb6(this string input)
+	private static string toBase64(this string input)
 	{
 		if(input.Length == 0) return string.Empty;
 		byte[] encByte = Encoding.UTF8.GetBytes(input);
 		return Convert.ToBase64String(encByte, Base64FormattingOptions.None);
 	}
 	
-	private static string fb6(this string source)
+	private static string fromBase64(this string source)
 	{
 		if(source.Length == 0) return string.Empty;
 		byte[] decByte = Convert.FromBase64String(source);

@@ -72,9 +72,7 @@ public static class gReg
 				nativeMissionsAvailable = new int[NumberOfCars];
 				for(int i=0, n=nativeMissionsAvailable.Length; i<n; i++)
 				{
-					object[] tmp = Resources.LoadAll("Missions/Car"+i,typeof(TextAsset));
-					int missionNu = tmp.Length;
-					nativeMissionsAvailable[i] = missionNu;
+					nativeMissionsAvailable[i] = Resources.LoadAll("Missions/Car"+i,typeof(TextAsset)).Length;
 				}
 			}
 			return(nativeMissionsAvailable);
@@ -210,10 +208,10 @@ public static class gReg
 			
 			// Toleranz - Teil 2 (max 6,25%)
 				int intTol		= Mathf.CeilToInt(intSupport/16f);
-				Range selectAbl = new Range(){Min = (intSupport-intTol), Max = (intSupport+intTol)};
+				Range tolerated = new Range(){Min = (intSupport-intTol), Max = (intSupport+intTol)};
 		
 			int intCache = gEncrypt.DecryptINT(PlayerPrefs.GetString(hash));
-        	return selectAbl.InsideIncl(intCache);	// as boolean
+        	return tolerated.InsideIncl(intCache);	// as boolean
 		}
 		return false;
     }
@@ -232,8 +230,7 @@ public static class gReg
 	
 	public static void SaveMission(string hash, int rank, float time)
 	{
-		string dataS = gEncrypt.MsvgEncode(time, rank);
-        PlayerPrefs.SetString(hash, dataS.ToDB());
+        PlayerPrefs.SetString(hash, gEncrypt.MsvgEncode(time, rank).ToDB());
 	}
 	
 	

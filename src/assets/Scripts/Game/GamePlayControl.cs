@@ -179,21 +179,21 @@ public class GamePlayControl : MonoBehaviour
             return;
         }
 
-        GameObject pPs = Instantiate(Resources.Load<GameObject>("Player/" + (CarName)gSys.LoadInfo.Car), mc.Svar.Point, Quaternion.Euler(new Vector3(0f, mc.Svar.Orientation, 0f))) as GameObject;
-        pTrans = pPs.transform;
+        GameObject player = Instantiate(Resources.Load<GameObject>("Player/" + (CarName)gSys.LoadInfo.Car), mc.Svar.Point, Quaternion.Euler(new Vector3(0f, mc.Svar.Orientation, 0f))) as GameObject;
+        pTrans = player.transform;
         pInfo = FindObjectOfType<VehicleCOM>();
 
         if (gSys.LoadInfo.LastLvTime > 12)
         {
-            gSys.LoadInfo.AmAc++;
+            gSys.LoadInfo.MissionsSinceVideoAd++;
         }
 
-        InterstitialManager.Prepare(gSys.LoadInfo.AmAc >= 8 ? Vaid : Inid, null);
+        InterstitialManager.Prepare(gSys.LoadInfo.MissionsSinceVideoAd >= 8 ? Vaid : Inid, null);
         InterstitialManager.LoadAd();
 
-        if (gSys.LoadInfo.AmAc >= 8)
+        if (gSys.LoadInfo.MissionsSinceVideoAd >= 8)
         {
-            gSys.LoadInfo.AmAc = 0;
+            gSys.LoadInfo.MissionsSinceVideoAd = 0;
         }
 
         gSys.LogLevelStatus(LogStatsUrl, LevelLogState.Start, Theme);
@@ -279,7 +279,7 @@ public class GamePlayControl : MonoBehaviour
 
             InfoUi.refresh(pInfo.Data.VeloKmh, lifeCurrent, zonesUndone);
 
-            if (lifeCurrent == 0 | zonesUndone == 0 | timeCurrent <= 0f | TrailerLost || pInfo.Stucking)
+            if (lifeCurrent == 0 || zonesUndone == 0 || timeCurrent <= 0f || TrailerLost || pInfo.Stucking)
             {
                 missionDone = true;
                 gSys.LoadInfo.LastLvTime = Mathf.CeilToInt(1200f - timeCurrent);
@@ -294,7 +294,7 @@ public class GamePlayControl : MonoBehaviour
                     optional.StopByMission = true;
                 }
 
-                if ((lifeCurrent == 0 | timeCurrent <= 0f | TrailerLost ||  pInfo.Stucking))
+                if ((lifeCurrent == 0 || timeCurrent <= 0f || TrailerLost ||  pInfo.Stucking))
                 {
                     if (TrailerLost)
                     {
@@ -491,7 +491,7 @@ public class GamePlayControl : MonoBehaviour
 
             foreach (HudElementData element in HudElements)
             {
-                if (element.isControl == true)
+                if (element.isControl)
                 {
                     element.handle.position = Vector3.Lerp(element.vOut, element.vStore, controlFac);
                 }
@@ -505,7 +505,7 @@ public class GamePlayControl : MonoBehaviour
 
             foreach (HudElementData element in HudElements)
             {
-                if (element.isControl != true)
+                if (!element.isControl)
                 {
                     element.handle.position = Vector3.Lerp(element.vOut, element.vStore, uiFac);
                 }
@@ -635,7 +635,7 @@ public class GamePlayControl : MonoBehaviour
             zoneActive = Zones[zoneCurrentId];
             zoneActive.state = ZoneControl.States.Active;
             zoneActive.distance = 1000f;
-            lifeCurrent = lifeLast = 3 + (int)mc.Conditions.AddLife;
+            lifeCurrent = lifeLast = 3 + mc.Conditions.AddLife;
             pInfo.vCamera.SetStaticView(mc.Svar.CamSelfPoint, mc.Svar.CamLookPoint);
             
             if (FindObjectOfType<OptionalTask>())
