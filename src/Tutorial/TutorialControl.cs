@@ -55,7 +55,7 @@ public class TutorialControl : MonoBehaviour {
 
 	void Start(){
 		scs = GetComponent<SetupControlSizes>();
-		de = (gSys.Info.SysLang == "German") ? true : false;
+		de = gSys.Info.SysLang == "German";
 
 		// Legacy UI mode stuff is sized in 1-Res mode. This adjusts the size by scrren resolution 
 		sizeFac = (gSys.Info.SizeModeLegacy == ScreenSizes.HD) ? 2.15f : (gSys.Info.SizeModeLegacy == ScreenSizes.MD) ? 1.6f : 1f;
@@ -222,10 +222,10 @@ public class TutorialControl : MonoBehaviour {
 		GhostCarShader.SetColor("_TintColor", Color.Lerp(gcOff, gcOn, bias));
 		foreach (GameObject fx in GhostCarFx){
 			if (fx.name != "Trailer") // individual behaviour only
-				fx.SetActive((bias > 0.6f)? true: false);
+				fx.SetActive(bias > 0.6f);
 			else
 				if (enableTrailer && fx.name == "Trailer")
-					fx.SetActive((bias > 0.1f)? true: false);
+					fx.SetActive(bias > 0.1f);
 			}
 
 		} // void

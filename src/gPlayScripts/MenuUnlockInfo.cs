@@ -33,7 +33,7 @@ public class MenuUnlockInfo : MonoBehaviour {
 	}
 	void Update(){
 		if(go){
-			fac=(Time.time-tOff)*(1/1);
+			fac=Time.time-tOff;
 			if(fac<=1){
 				move(flyCurve.Evaluate(fac*2));
 				opac(flyCurve.Evaluate(fac));

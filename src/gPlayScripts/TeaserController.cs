@@ -39,12 +39,12 @@ public class TeaserController : MonoBehaviour {
 	}
 	bool tutorialOk{
 		get{
-			return PlayerPrefs.HasKey("sys_tut_ok")?true:false;
+			return PlayerPrefs.HasKey("sys_tut_ok");
 		}
 	}
 	bool policyOk{
 		get{
-			return PlayerPrefs.HasKey("sys_policy_ok")?true:false;
+			return PlayerPrefs.HasKey("sys_policy_ok");
 		}
 	}
 	public enum SignData{

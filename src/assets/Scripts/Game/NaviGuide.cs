@@ -265,9 +265,7 @@ public class NaviGuide : MonoBehaviour
         navPoint.LookAt(new Vector3(gpc.arrowMarker.position.x, navPoint.position.y, gpc.arrowMarker.position.z));
 
         //calc angle difference from cam forward to arrow marker
-        float calcAngle = Mathf.DeltaAngle(eye ? eye.rotation.eulerAngles.y : 0f, navPoint.rotation.eulerAngles.y);
-
-        return calcAngle;
+        return Mathf.DeltaAngle(eye ? eye.rotation.eulerAngles.y : 0f, navPoint.rotation.eulerAngles.y);
     }
 
     /////

@@ -37,7 +37,7 @@ public class OptionalTask : MonoBehaviour
     private float highestSpeed;
     private Vector3 lastPos;
 
-    private VehicleCOM ccb;
+    private VehicleCOM player;
     private GamePlayControl gpc;
 
     public void WriteInfo()
@@ -85,7 +85,7 @@ public class OptionalTask : MonoBehaviour
 
     public void StartUpNow(VehicleCOM getPlayer, GamePlayControl controller)
     {
-        ccb = getPlayer;
+        player = getPlayer;
         gpc = controller;
         timeOffset = Time.time;
         StartCoroutine(scrollMessage());
@@ -140,11 +140,11 @@ public class OptionalTask : MonoBehaviour
     //mode unlimited forward carriage OR reverse
     private void modeOnlyFwdRvs(bool fwd)
     {
-        if ((ccb.Data.Gear < 0 && fwd) || (ccb.Data.Gear > -1 && !fwd))
+        if ((player.Data.Gear < 0 && fwd) || (player.Data.Gear > -1 && !fwd))
         {
             respond = (de ? "ACHTUNG" : "CAUTION") + " (" + timeTreshold.ToString("n0") + "s)";
 
-            if (ccb.Data.VeloKmh > 0.1f)
+            if (player.Data.VeloKmh > 0.1f)
             {
                 trackDistance();
                 startTrackingDistance = true;
@@ -164,11 +164,11 @@ public class OptionalTask : MonoBehaviour
     //mode steering only left OR right
     private void modeOnlySteerLR(bool left)
     {
-        if ((ccb.vInput.Steer < -0.1f && !left) || (ccb.vInput.Steer > 0.1f && left))
+        if ((player.vInput.Steer < -0.1f && !left) || (player.vInput.Steer > 0.1f && left))
         {
             respond = (de ? "ACHTUNG" : "CAUTION") + " (" + timeTreshold.ToString("n0") + "s)";
 
-            if (ccb.Data.VeloKmh > 1f)
+            if (player.Data.VeloKmh > 1f)
             {
                 trackDistance();
                 startTrackingDistance = true;
@@ -193,14 +193,14 @@ public class OptionalTask : MonoBehaviour
 
     private void modeGetSpeed()
     {
-        highestSpeed = Mathf.Max(Mathf.Ceil(ccb.Data.VeloKmh), highestSpeed);
+        highestSpeed = Mathf.Max(Mathf.Ceil(player.Data.VeloKmh), highestSpeed);
         respond = Mathf.Min(highestSpeed, Speed).ToString("n0") + "/" + Speed.ToString("n0") + " kmh (" + timeTreshold.ToString("n0") + "s)";
         currentConditionState = highestSpeed >= Speed ? 1 : !StopByMission ? 0 : 2; //dont translate bruh, requirements checkin'..
     }
 
     private void modeSlowerAsSpeed()
     {
-        highestSpeed = Mathf.Max(Mathf.Ceil(ccb.Data.VeloKmh), highestSpeed);
+        highestSpeed = Mathf.Max(Mathf.Ceil(player.Data.VeloKmh), highestSpeed);
         respond = "max. " + Speed.ToString("n0") + " kmh (" + timeTreshold.ToString("n0") + "s)";
         currentConditionState = highestSpeed > Speed ? 2 : 0; //shout translate to (2)
     }
@@ -248,10 +248,10 @@ public class OptionalTask : MonoBehaviour
 
     private void trackDistance()
     {
-        if (!startTrackingDistance) lastPos = ccb.transform.position;
-        distThisFrame = Mathf.RoundToInt(Vector3.Distance(lastPos, ccb.transform.position) * 1000f) / 1000f;
+        if (!startTrackingDistance) lastPos = player.transform.position;
+        distThisFrame = Mathf.RoundToInt(Vector3.Distance(lastPos, player.transform.position) * 1000f) / 1000f;
         distTreshold += distThisFrame;
-        lastPos = ccb.transform.position;
+        lastPos = player.transform.position;
     }
 
     private IEnumerator scrollMessage()

@@ -241,8 +241,8 @@ public class Mission : MonoBehaviour
                 script.ZoneId = block.Id;
                 script.sectionTimeType = block.TimerType;
                 script.TimeAuthor = block.TimeAuthor;
-                script.SectionTimeBest = Mathf.CeilToInt((float)block.TimeAuthor * (1f + (block.TimeBestOffset / 100f)));
-                script.SectionTimeTotal = Mathf.CeilToInt((float)block.TimeAuthor * (1f + (block.TimeTotalOffset / 100f)));
+                script.SectionTimeBest = Mathf.CeilToInt(block.TimeAuthor * (1f + (block.TimeBestOffset / 100f)));
+                script.SectionTimeTotal = Mathf.CeilToInt(block.TimeAuthor * (1f + (block.TimeTotalOffset / 100f)));
                 presortedZones[block.Id] = script;
             }
             Zones = new ZoneBlock[0];
@@ -255,11 +255,11 @@ public class Mission : MonoBehaviour
         {
             GameObject taskObj = new GameObject("optionalTask<" + Conditions.Type.ToString() + ">");
             taskObj.transform.parent = transform;
-            OptionalTask optini = taskObj.AddComponent<OptionalTask>();
-            optini.Type = Conditions.Type;
-            optini.Speed = Conditions.Speed;
-            optini.Distance = Conditions.Distance;
-            optini.TimerTime = OptionalTimer;
+            OptionalTask task = taskObj.AddComponent<OptionalTask>();
+            task.Type = Conditions.Type;
+            task.Speed = Conditions.Speed;
+            task.Distance = Conditions.Distance;
+            task.TimerTime = OptionalTimer;
         }
     }
     #endregion BUILD CONTENT
@@ -308,8 +308,7 @@ public class Mission : MonoBehaviour
                     Orientation = Mathf.RoundToInt(allHints[i].transform.eulerAngles.y)
                 };
                 Hints[i].TransformData.PosGround = getGroundPoint(new Vector2(Hints[i].TransformData.PosH, Hints[i].TransformData.PosV), 0f, false, allHints[i].name);
-                Vector2 rotHV = autoAlign(new Vector2(Hints[i].TransformData.PosH, Hints[i].TransformData.PosV), Hints[i].TransformData.Orientation, Hints[i].Type.ToString());
-                Hints[i].TransformData.RotHV = rotHV;
+                Hints[i].TransformData.RotHV = autoAlign(new Vector2(Hints[i].TransformData.PosH, Hints[i].TransformData.PosV), Hints[i].TransformData.Orientation, Hints[i].Type.ToString());
                 DestroyImmediate(allHints[i].gameObject);
             }
             PackLog += "| " + Hints.Length + " hint(s) packed. |";
@@ -426,8 +425,7 @@ public class Mission : MonoBehaviour
                 Obstacles[i].TransformData.PosGround = getGroundPoint(new Vector2(Obstacles[i].TransformData.PosH, Obstacles[i].TransformData.PosV),
                     Obstacles[i].Type == ObstacleTypes.SingleCone ? 0.41f : (Obstacles[i].Type == ObstacleTypes.Pillar ? 0.54f : 0f),
                     !(Obstacles[i].Type == ObstacleTypes.Barrier), Obstacles[i].Type.ToString());
-                Vector2 rotHV = autoAlign(new Vector2(Obstacles[i].TransformData.PosH, Obstacles[i].TransformData.PosV), Obstacles[i].TransformData.Orientation, Obstacles[i].Type.ToString());
-                Obstacles[i].TransformData.RotHV = rotHV;
+                Obstacles[i].TransformData.RotHV = autoAlign(new Vector2(Obstacles[i].TransformData.PosH, Obstacles[i].TransformData.PosV), Obstacles[i].TransformData.Orientation, Obstacles[i].Type.ToString());
             }
             PackLog += "| " + Obstacles.Length + " obstacles packed! |";
         }
@@ -462,8 +460,7 @@ public class Mission : MonoBehaviour
                 Zones[zidx].TimerType = allZones[i].sectionTimeType;
                 Zones[zidx].TimeAuthor = allZones[i].TimeAuthor;
                 
-                Vector2 rotHV = autoAlign(new Vector2(Zones[zidx].TransformData.PosH, Zones[zidx].TransformData.PosV), Zones[zidx].TransformData.Orientation, Zones[zidx].Type.ToString());
-                Zones[zidx].TransformData.RotHV = rotHV;
+                Zones[zidx].TransformData.RotHV = autoAlign(new Vector2(Zones[zidx].TransformData.PosH, Zones[zidx].TransformData.PosV), Zones[zidx].TransformData.Orientation, Zones[zidx].Type.ToString());
                 if (Zones[zidx].TimerType == ZoneControl.SectionTimeTypes.Start)
                     stopWatches++;
                 DestroyImmediate(allZones[i].gameObject);

@@ -16,7 +16,7 @@ public class FailMenuControl : MonoBehaviour
     private bool fadeIn;
     private bool fadeLast;
     private bool faded;
-    private bool sha;
+    private bool adShown;
 
     private float fac;
     private float unscaledOffset;
@@ -112,9 +112,9 @@ public class FailMenuControl : MonoBehaviour
                 Application.LoadLevel("loader_m");
             }
 
-            if (!sha)
+            if (!adShown)
             {
-                sha = true;
+                adShown = true;
                 InterstitialManager.OpenInterstitial();
             }
         }

@@ -25,7 +25,7 @@ public class RTLoader : MonoBehaviour {
 	{
 		if (ScaleVolume)
 		{
-			ScaleVolume = (bool)FindObjectOfType (typeof (AudioListener));
+			ScaleVolume = FindObjectOfType (typeof (AudioListener));
 			if (ScaleVolume)
 				AudioListener.volume = 0;
 		}

@@ -35,7 +35,7 @@ public class SuccessMenuControl : MonoBehaviour
 	private bool newBestTime;
 	private bool includeAchievement;
 	
-	private bool sha;
+	private bool adShown;
 	
 	private float fac;
 	private float cFac;
@@ -132,10 +132,10 @@ public class SuccessMenuControl : MonoBehaviour
 	private void OnGUI ()
 	{
 		// Ad
-		if (faded && !sha)
+		if (faded && !adShown)
 		{
 			// Shoot once
-			sha = true;
+			adShown = true;
 			// Show!
 			InterstitialManager.OpenInterstitial ();
 			
@@ -229,20 +229,20 @@ public class SuccessMenuControl : MonoBehaviour
 	{
 		if (!saved && gpc.mc && gpc.mc.Info.SvHash.Length > 0 && gpc.mc.Info.AvHash.Length > 0) 
 		{
-			msvgFormat entryVisual = gReg.ReadMission (gpc.mc.Info.SvHash, gpc.mc.Info.AvHash);
+			msvgFormat record = gReg.ReadMission (gpc.mc.Info.SvHash, gpc.mc.Info.AvHash);
 			
 			// Read
-			if (entryVisual.t / 100f > 600)
+			if (record.t / 100f > 600)
 				print (string.Empty);
 			
 			// Level Time
-			float levelTime = entryVisual.t <= 0 ? 1201f : entryVisual.t / 100f;
+			float levelTime = record.t <= 0 ? 1201f : record.t / 100f;
 			
 			// Proof rank
-			entryVisual.r = entryVisual.r > 9 ? 0 : entryVisual.r;
+			record.r = record.r > 9 ? 0 : record.r;
 			
 			// New Best time
-			newBestTime = entryVisual.r <= targetRank && levelTime > 1200f - gpc.timeCurrent;
+			newBestTime = record.r <= targetRank && levelTime > 1200f - gpc.timeCurrent;
 			
 			if (newBestTime)
 			{
@@ -263,8 +263,8 @@ public class SuccessMenuControl : MonoBehaviour
 			}
 			
 			// Store
-			if (entryVisual.r <= targetRank)
-				gReg.SaveMission (gpc.mc.Info.SvHash, targetRank, newBestTime ? (1200f - gpc.timeCurrent) : (entryVisual.t / 100f));
+			if (record.r <= targetRank)
+				gReg.SaveMission (gpc.mc.Info.SvHash, targetRank, newBestTime ? (1200f - gpc.timeCurrent) : (record.t / 100f));
 			
 			// Store achievements
 			if (includeAchievement && gpc.optional && gpc.optional.Status == OptionalTask.States.Complete)
@@ -272,7 +272,7 @@ public class SuccessMenuControl : MonoBehaviour
 				
 			// Logging
 			if (FindObjectOfType<DisplayMissionStats> ())
-				FindObjectOfType<DisplayMissionStats> ().saved = "[SMC]: " + (entryVisual.r <= targetRank ? "Saved!" : "Not saved!") + " [CR: " + targetRank + " LR: " + entryVisual.r + " | CT: " + (1200f - gpc.timeCurrent) + " LT: " + levelTime + " | A: " + (includeAchievement ? "YES" : "NO") + " CA: " + (gpc.optional && gpc.optional.Status == OptionalTask.States.Complete ? "TRUE" : "FALSE") + " LA: " + (entryVisual.a > 0 ? "TRUE" : "FALSE") + "]";
+				FindObjectOfType<DisplayMissionStats> ().saved = "[SMC]: " + (record.r <= targetRank ? "Saved!" : "Not saved!") + " [CR: " + targetRank + " LR: " + record.r + " | CT: " + (1200f - gpc.timeCurrent) + " LT: " + levelTime + " | A: " + (includeAchievement ? "YES" : "NO") + " CA: " + (gpc.optional && gpc.optional.Status == OptionalTask.States.Complete ? "TRUE" : "FALSE") + " LA: " + (record.a > 0 ? "TRUE" : "FALSE") + "]";
 
 			saved = true;
 		}
@@ -426,14 +426,14 @@ public class SuccessMenuControl : MonoBehaviour
 				graphic.transform.localPosition = new Vector3 (0,0,vIn.z);
 			if (caption)
 			{
-				caption.transform.localPosition = new Vector3 ((float)graphic.pixelInset.width * captionPos.x / Screen.width, 
-															   (float)graphic.pixelInset.height * captionPos.y / Screen.height, 
+				caption.transform.localPosition = new Vector3 (graphic.pixelInset.width * captionPos.x / Screen.width, 
+															   graphic.pixelInset.height * captionPos.y / Screen.height, 
 															   graphic.transform.position.z + 1);
 				caption.text = gSys.Info.SysLang == "German" ? captionDE : captionEN;
 			}
 			if (field)
-				field.transform.localPosition = new Vector3 ((float)graphic.pixelInset.width * fieldPos.x / Screen.width, 
-															 (float)graphic.pixelInset.height * fieldPos.y / Screen.height, 
+				field.transform.localPosition = new Vector3 (graphic.pixelInset.width * fieldPos.x / Screen.width, 
+															 graphic.pixelInset.height * fieldPos.y / Screen.height, 
 															 graphic.transform.position.z + 1);
 		}
 	}

@@ -147,8 +147,7 @@ namespace MissionFormat
 
       XmlDocument doc = new XmlDocument();
       doc.XmlResolver = null;
-      string data = missionDef;
-      doc.LoadXml(data);
+      doc.LoadXml(missionDef);
       if (doc.DocumentElement.LocalName != "Mission" || doc.DocumentElement.NamespaceURI != XmlNamespace)
         throw new ArgumentException("Invalid Mission definition.");
 

@@ -108,16 +108,16 @@ public class MenuMissionButton : MonoBehaviour
 
 		bias = Mathf.Clamp01(bias);
 		curCircle.enabled = false;
-		curCircle = circles[Mathf.RoundToInt((float)refRank*bias)];
+		curCircle = circles[Mathf.RoundToInt(refRank*bias)];
 		curCircle.enabled = true;
-		int nn = Mathf.RoundToInt((float)refMissionNum*bias);
-		NumField.text = nn < 10? "0"+nn.ToString():nn.ToString();
+		int number = Mathf.RoundToInt(refMissionNum*bias);
+		NumField.text = number < 10? "0"+number.ToString():number.ToString();
 	}
 
 	void syncActiveState()
 	{
-		bool nc = validSpace.InsideExcl(my.position.x) && validSpace.InsideExcl(my.position.y);
-		RatingSign.enabled = PointField.enabled = NumField.enabled = myBase.enabled = nc;
+		bool onScreen = validSpace.InsideExcl(my.position.x) && validSpace.InsideExcl(my.position.y);
+		RatingSign.enabled = PointField.enabled = NumField.enabled = myBase.enabled = onScreen;
 		if(RatingPrefix)
 		{
 			RatingPrefix.enabled = myBase.enabled;

@@ -126,7 +126,7 @@ public class MenuMissionDialog : MonoBehaviour
 	{
 		if(go)
 		{
-			fac = (Time.time - tOff)* 1f;
+			fac = Time.time - tOff;
 			if(fac > 1f) { fac = 1f; go = false; }
 			if(fac <= 1f){
 				move(flyCurve.Evaluate(fac*2));
@@ -143,10 +143,10 @@ public class MenuMissionDialog : MonoBehaviour
 		
 		bias = Mathf.Clamp01((bias-0.5f)*2);
 		curCircle.enabled = false;
-		curCircle = circles[Mathf.RoundToInt((float)refRank*bias)];
+		curCircle = circles[Mathf.RoundToInt(refRank*bias)];
 		curCircle.enabled = true;
-		int nn = Mathf.RoundToInt((float)refMissionNum*bias);
-		NumField.text = nn < 10? "0"+nn.ToString():nn.ToString();
+		int number = Mathf.RoundToInt(refMissionNum*bias);
+		NumField.text = number < 10? "0"+number.ToString():number.ToString();
 	}
 
 	void move(float bias) 
@@ -193,8 +193,8 @@ public class MenuMissionDialog : MonoBehaviour
 	{
 		float min = Mathf.Floor(data/60);
 		float sek = data - (min * 60) ;
-		string hk = sek.ToString("n2").Substring(sek.ToString("n2").Length-2,2);
-		return (min < 10? "0"+min.ToString():min.ToString())+":"+(Mathf.Floor(sek) < 10? "0"+Mathf.FloorToInt(sek).ToString():Mathf.FloorToInt(sek).ToString())+":"+hk;
+		string hundredths = sek.ToString("n2").Substring(sek.ToString("n2").Length-2,2);
+		return (min < 10? "0"+min.ToString():min.ToString())+":"+(Mathf.Floor(sek) < 10? "0"+Mathf.FloorToInt(sek).ToString():Mathf.FloorToInt(sek).ToString())+":"+hundredths;
 	}
 
 	private void setupRatingField(int rank)
