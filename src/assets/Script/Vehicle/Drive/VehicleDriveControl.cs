@@ -109,11 +109,11 @@ public class VehicleDriveControl : MonoBehaviour
 		if(this.AutoClutch) {
 			// Releasing the clutch! Vehicle is low and gas is low while switching gears!!!
 			if(com.Data.VeloKmh < 10f && com.vInput.Throttle <= 0.05f) {
-				com.vIO.Set(0,4,10000);
+				com.vIO.Set(Channel.Input,InputData.Clutch,10000);
 				autoClutchEngaged = true;
 			} else { 				
 				if(autoClutchEngaged) {
-					com.vIO.Set(0,4,0);
+					com.vIO.Set(Channel.Input,InputData.Clutch,0);
 					autoClutchEngaged = false;
 				}
 			}
@@ -169,7 +169,7 @@ public class VehicleDriveControl : MonoBehaviour
 						blockShift = (Time.time - blockShiftTOff) < blockShiftSpan;
 					else {
 						// Set shift
-						com.vIO.Set(0,5,-1);
+						com.vIO.Set(Channel.Input,InputData.ManualGear,-1);
 					}
 					
 				}
@@ -188,7 +188,7 @@ public class VehicleDriveControl : MonoBehaviour
 							blockShift = (Time.time - blockShiftTOff) < blockShiftSpan;
 						else {
 							// Set shift
-							com.vIO.Set(0,5,0);
+							com.vIO.Set(Channel.Input,InputData.ManualGear,0);
 						}
 					}
 				}
@@ -203,12 +203,12 @@ public class VehicleDriveControl : MonoBehaviour
 		if(dir < 0)
 		{
 			if(!com.Data.IsShifting)
-				com.vIO.Set(0,7,-1);	// set gear DOWN
+				com.vIO.Set(Channel.Input,InputData.GearShift,-1);	// set gear DOWN
 		} else if(dir > 0) {
 			if(!com.Data.IsShifting)
-				com.vIO.Set(0,7,1);		// set gear UP
+				com.vIO.Set(Channel.Input,InputData.GearShift,1);		// set gear UP
 		} else {
-			com.vIO.Set(0,5,1);			// Force first
+			com.vIO.Set(Channel.Input,InputData.ManualGear,1);			// Force first
 		}
 		
 		// Block shift
@@ -223,7 +223,7 @@ public class VehicleDriveControl : MonoBehaviour
         get 
         {  
 			if(AutoShift)
-            	return "[IntelliShift]: Direction(Mode: "+com.AutoShiftMode+") GearShift("+((com.Data.Rpm > shiftRevs.Max && com.Data.Gear + 1 <= com.Data.GearsFwdTotal)?"UP":((com.Data.Rpm < shiftRevs.Min && com.Data.Gear - 1 >= 1)?"DOWN":((com.Data.VeloKmh < 10f && com.Data.Gear > 2)?"FORCE FIRST":"NO CHANGES"))) + ") ShiftLock("+(blockShift?((float)(Time.unscaledTime - blockShiftTOff)).ToString("n2")+"/"+((float)blockShiftSpan).ToString("n2"):"0.00")+") AntiCycle("+((com.Data.Gear > 1 && Mathf.Abs(com.vInput.Steer) > 0.5f && com.Data.RpmPosition < 0.93f))+")";
+            	return "[IntelliShift]: Direction(Mode: "+com.AutoShiftMode+") GearShift("+((com.Data.Rpm > shiftRevs.Max && com.Data.Gear + 1 <= com.Data.GearsFwdTotal)?"UP":((com.Data.Rpm < shiftRevs.Min && com.Data.Gear - 1 >= 1)?"DOWN":((com.Data.VeloKmh < 10f && com.Data.Gear > 2)?"FORCE FIRST":"NO CHANGES"))) + ") ShiftLock("+(blockShift?(Time.unscaledTime - blockShiftTOff).ToString("n2")+"/"+blockShiftSpan.ToString("n2"):"0.00")+") AntiCycle("+((com.Data.Gear > 1 && Mathf.Abs(com.vInput.Steer) > 0.5f && com.Data.RpmPosition < 0.93f))+")";
         	else
 				return "[IntelliShift]: DISABLED!";
 		}
@@ -247,7 +247,7 @@ public class VehicleDriveControl : MonoBehaviour
         get 
         {  
 			if(AutoClutch)
-            	return "[AutoClutch]: " + ((com.vIO.Get(1,10) < 500)?"Engaged":"Disengaged") + " (LockRatio: "+Mathf.Clamp01((float)(com.vIO.Get(1,10) / 1000)).ToString("n2")+")";
+            	return "[AutoClutch]: " + ((com.vIO.Get(Channel.Vehicle,VehicleData.ClutchLock) < 500)?"Engaged":"Disengaged") + " (LockRatio: "+Mathf.Clamp01((float)(com.vIO.Get(Channel.Vehicle,VehicleData.ClutchLock) / 1000)).ToString("n2")+")";
         	else
 				return "[AutoClutch]: DISABLED!";
 		}

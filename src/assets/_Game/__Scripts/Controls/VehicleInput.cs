@@ -89,14 +89,14 @@ public class VehicleInput : MonoBehaviour {
 
 	void Start() {
 		// reference
-		com = GetComponent<VehicleCOM>() as VehicleCOM;
+		com = GetComponent<VehicleCOM>();
 		
 		// define input style
 		desktop = gSys.Info.isDesktop;
 
 		// area settings
-		float sWidth = (float)Screen.width;
-		float sHeight = (float)Screen.height;
+		float sWidth = Screen.width;
+		float sHeight = Screen.height;
 		spinTouchArea = new Rect(sWidth * 0.5f - sWidth * 0.125f, sHeight * 0.5f, sWidth * 0.25f, sHeight * 0.5f);
 		
 		// set mobile steering method
@@ -193,18 +193,18 @@ public class VehicleInput : MonoBehaviour {
 		Brake = Mathf.Clamp01(Brake + com.forceBrake + com.shiftBrake);
 		Steer = Mathf.Clamp(Steer, -1.0f, 1.0f);
 		
-		com.vIO.Set(0, 1, (int)(Throttle * 10000));
-		com.vIO.Set(0, 2, (int)((Brake + com.parkBrake) * 10000));
-		com.vIO.Set(0, 0, (int)(Steer * 10000));
-		com.vIO.Set(0, 3, (handbrake ? 10000 : 0));
+		com.vIO.Set(Channel.Input, InputData.Throttle, (int)(Throttle * 10000));
+		com.vIO.Set(Channel.Input, InputData.Brake, (int)((Brake + com.parkBrake) * 10000));
+		com.vIO.Set(Channel.Input, InputData.Steer, (int)(Steer * 10000));
+		com.vIO.Set(Channel.Input, InputData.Handbrake, (handbrake ? 10000 : 0));
 		
 		if (triggerGearUp && !com.Data.IsShifting) {
-			com.vIO.Set(0, 7, 1);
+			com.vIO.Set(Channel.Input, InputData.GearShift, 1);
 			triggerGearUp = false;
 		}
 		
 		if (triggerGearDown && !com.Data.IsShifting) {
-			com.vIO.Set(0, 7, -1);
+			com.vIO.Set(Channel.Input, InputData.GearShift, -1);
 			triggerGearDown = false;
 		}
 	}
@@ -215,7 +215,7 @@ public class VehicleInput : MonoBehaviour {
 		targetBrake = ((Input.GetKey(KeyCode.DownArrow)) ? 1.0f : 0.0f);
 		targetSteer = Input.GetAxis("Horizontal");
 		
-		handbrake = ((Input.GetKey(KeyCode.Space)) ? true : false);
+		handbrake = Input.GetKey(KeyCode.Space);
 		
 		// alt gear control
 		if (Input.GetKeyUp(KeyCode.A)) {
@@ -231,11 +231,11 @@ public class VehicleInput : MonoBehaviour {
 		}
 		
 		if (Input.GetKeyUp(KeyCode.Tab)) {
-			int _gear = com.vIO.Get(0, 6);
+			int _gear = com.vIO.Get(Channel.Input, InputData.AutomaticGear);
 			
 			_gear = ((_gear < 5) ? _gear : -1);
 						
-			com.vIO.Set(0, 6, _gear + 1);
+			com.vIO.Set(Channel.Input, InputData.AutomaticGear, _gear + 1);
 		}
 		
 		if (Input.GetKeyUp(KeyCode.I)) {
@@ -295,12 +295,12 @@ public class VehicleInput : MonoBehaviour {
 				break;
 			
 			case MobileSteeringMethod.Tilt:
-				float _acceleY = Input.acceleration.x;
+				float _acceleX = Input.acceleration.x;
 				
-				float _y = ((-0.025f > _acceleY) ? (Mathf.Clamp(_acceleY, -1.0f, -0.025f)) :
-							(_acceleY > 0.025f ? (Mathf.Clamp(_acceleY, 0.025f, 1.0f)) : 0.0f));
+				float _tilt = ((-0.025f > _acceleX) ? (Mathf.Clamp(_acceleX, -1.0f, -0.025f)) :
+							(_acceleX > 0.025f ? (Mathf.Clamp(_acceleX, 0.025f, 1.0f)) : 0.0f));
 				
-				targetSteer = (((_y < 0.0f) ? -Mathf.Pow(-_y, 1.5f) : (Mathf.Pow(_y, 1.5f))) * 2.5f);
+				targetSteer = (((_tilt < 0.0f) ? -Mathf.Pow(-_tilt, 1.5f) : (Mathf.Pow(_tilt, 1.5f))) * 2.5f);
 				break;
 			
 			case MobileSteeringMethod.Wheel:
@@ -490,7 +490,7 @@ public class VehicleInput : MonoBehaviour {
 	#region INITIALIZE MOBILE CONTROL
 	void mobileInit() {
 		// screen size
-		var _sSize = new Vector2((float)Screen.width, (float)Screen.height);
+		var _sSize = new Vector2(Screen.width, Screen.height);
 		// size multiplier
 		var _sizeMul = gSys.Info.SizeMul;
 
@@ -528,12 +528,12 @@ public class VehicleInput : MonoBehaviour {
 			GUITexture _sourceNew = Instantiate(Resources.Load<GUITexture>("UI/Controls/mKey_legacy_view")) as GUITexture;
 			_sourceNew.pixelInset = new Rect(_sSize.x - 2.0f - _sourceNew.pixelInset.width, _sSize.y - 2.0f - _sourceNew.pixelInset.height, _sourceNew.pixelInset.width, _sourceNew.pixelInset.height);
 			
-			float _functionalWith = _sourceNew.pixelInset.width * 0.3f;
+			float _functionalWidth = _sourceNew.pixelInset.width * 0.3f;
 			Rect _sourceCamRef = _sourceNew.pixelInset;
 			
-			mKeys.AreaCamReset = new Rect(_sourceCamRef.x + (_sourceCamRef.width - _functionalWith), _sourceCamRef.y, _functionalWith, _sourceCamRef.height);
-			mKeys.AreaCamTop = new Rect(_sourceCamRef.x + (_sourceCamRef.width * 0.5f - _functionalWith * 0.5f), _sourceCamRef.y, _functionalWith, _sourceCamRef.height);
-			mKeys.AreaCamNear = new Rect(_sourceCamRef.x, _sourceCamRef.y, _functionalWith, _sourceCamRef.height);
+			mKeys.AreaCamReset = new Rect(_sourceCamRef.x + (_sourceCamRef.width - _functionalWidth), _sourceCamRef.y, _functionalWidth, _sourceCamRef.height);
+			mKeys.AreaCamTop = new Rect(_sourceCamRef.x + (_sourceCamRef.width * 0.5f - _functionalWidth * 0.5f), _sourceCamRef.y, _functionalWidth, _sourceCamRef.height);
+			mKeys.AreaCamNear = new Rect(_sourceCamRef.x, _sourceCamRef.y, _functionalWidth, _sourceCamRef.height);
 			
 			_gamePlay.HudElementAdd(_sourceNew.transform, _sourceNew.transform.position, new Vector3(1.35f, _sourceNew.transform.position.y, _sourceNew.transform.position.z), true);
 		} else {
@@ -618,10 +618,10 @@ public class VehicleInput : MonoBehaviour {
 	public string inputDebugLine {
 		get {
 			if (com && com.vIO != null) {
-				string _gear = "Gear [Mode: " + com.AutoShiftMode + " VI: " + com.vIO.Get(1, 11) + "] ";
-				string _throttle = "Throttle [" + Throttle.ToString("n2") + "/" + com.allowedThrottle.ToString("n2") + " VI: " + ((float)com.vIO.Get(0, 1) / 10000.0f).ToString("n2") + "] ";
-				string _brake = "Brake [" + Brake.ToString("n2") + " Force(" + com.forceBrake.ToString("n1") + "/" + com.parkBrake.ToString("n1") + ") VI: " + ((float)com.vIO.Get(0, 2) / 10000.0f).ToString("n2") + "] ";
-				string _steer = "Steer [" + Steer.ToString("n2") + " VI: " + ((float)com.vIO.Get(0, 0) / 10000.0f).ToString("n2") + "]";
+				string _gear = "Gear [Mode: " + com.AutoShiftMode + " VI: " + com.vIO.Get(Channel.Vehicle, VehicleData.Gear) + "] ";
+				string _throttle = "Throttle [" + Throttle.ToString("n2") + "/" + com.allowedThrottle.ToString("n2") + " VI: " + (com.vIO.Get(Channel.Input, InputData.Throttle) / 10000.0f).ToString("n2") + "] ";
+				string _brake = "Brake [" + Brake.ToString("n2") + " Force(" + com.forceBrake.ToString("n1") + "/" + com.parkBrake.ToString("n1") + ") VI: " + (com.vIO.Get(Channel.Input, InputData.Brake) / 10000.0f).ToString("n2") + "] ";
+				string _steer = "Steer [" + Steer.ToString("n2") + " VI: " + (com.vIO.Get(Channel.Input, InputData.Steer) / 10000.0f).ToString("n2") + "]";
 				
 				return _gear + _throttle + _brake + _steer;
 			}
@@ -661,9 +661,7 @@ public class VehicleInput : MonoBehaviour {
 	}
 	
 	Rect sourceRelative(Rect source, float horizontalRelative) {
-		Rect _result = new Rect(source.x, source.y + horizontalRelative, source.width, source.height);
-		
-		return _result;
+		return new Rect(source.x, source.y + horizontalRelative, source.width, source.height);
 	}
 
 	void setDebugPoint(bool red, Rect rect) {
