@@ -33,7 +33,7 @@ public class SuperGarbageElement : MonoBehaviour {
 			physic.mass = 0.05f;
 			physic.drag = 0.015f; // Drag is more impression than being realistic
 			physic.angularDrag = 0.05f;
-			physic.interpolation = ((int)gSys.Settings.Quality >= (int)QualityStage.High) ? RigidbodyInterpolation.Interpolate : RigidbodyInterpolation.None;
+			physic.interpolation = (gSys.Settings.Quality >= QualityStage.High) ? RigidbodyInterpolation.Interpolate : RigidbodyInterpolation.None;
 			MaxForce = 38;
 			EngageForce = 12;
 			vLift = new Vector3(0f, 1f, 0f);

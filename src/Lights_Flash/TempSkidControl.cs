@@ -27,7 +27,7 @@ public class TempSkidControl : MonoBehaviour {
 
 
 	void skidProcess(){
-		mySys.enableEmission = (speed > 0f) ? true : false;
+		mySys.enableEmission = speed > 0f;
 		} // void
 
 } // class

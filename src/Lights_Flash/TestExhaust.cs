@@ -85,7 +85,7 @@ public class TestExhaust : MonoBehaviour {
 
 	 void applySettings(ParticleSystemSettings setting){
 		foreach (ParticleSystem Fx in ExhaustFx){
-			Fx.enableEmission = (setting.Life > 0.01f)? true : false; // safety - turn emitting off if life time is nearly 0 
+			Fx.enableEmission = setting.Life > 0.01f; // safety - turn emitting off if life time is nearly 0 
 			Fx.startLifetime = setting.Life;
 			Fx.emissionRate = Mathf.Max(setting.Rate, setSource.Rate);
 			Fx.startSize = setting.Size;

@@ -80,7 +80,7 @@ public class TrailerControl : MonoBehaviour {
 			else gpc.InfoUi.refreshHitch(Mathf.RoundToInt((1f - com.TowHitchPressure) * 100f));
 
 			// detach if over pressure
-			if(com.TowHitchOk){
+			if(com.TowHitchOverloaded){
 				com.SetTrailer(false);
 				SoundMute(true);
 				StartCoroutine(lostDelayed());

@@ -51,12 +51,12 @@ public class sToneControl : MonoBehaviour
             myMat = myMesh.renderer.sharedMaterial;
             myMesh.renderer.enabled = true;
 
-            var sToneFind = FindObjectsOfType<sToneArea>();
+            var found = FindObjectsOfType<sToneArea>();
 
             Areas = new List<sToneArea>();
 
-            foreach (var pSTone in sToneFind)
-                Areas.Add(pSTone);
+            foreach (var area in found)
+                Areas.Add(area);
 
             appliedView = false;
         }

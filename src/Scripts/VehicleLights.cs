@@ -25,8 +25,8 @@ public class VehicleLights : MonoBehaviour {
                 LightMesh.enabled =
                     stateCurrent = stateWanted;
                 if (canGlow)
-                    foreach (wsFlareCar _go in Glow)
-                        _go.doEnable = stateWanted;
+                    foreach (wsFlareCar _glow in Glow)
+                        _glow.doEnable = stateWanted;
             }
         }
         public void Initialize()
@@ -34,23 +34,23 @@ public class VehicleLights : MonoBehaviour {
             enabled = LightMesh != null;
             if (enabled)
             {
-                wsFlareCar[] _g = LightMesh.GetComponentsInChildren<wsFlareCar>();
+                wsFlareCar[] _glows = LightMesh.GetComponentsInChildren<wsFlareCar>();
 
                 LightMesh.renderer.enabled = false;
-                canGlow = _g.Length > 0;
+                canGlow = _glows.Length > 0;
 
                 if (canGlow)
-                    Glow = _g;
+                    Glow = _glows;
             }
         }
         public void Clear()
         {
             if (LightMesh)
             {
-                wsFlareCar[] _g = LightMesh.GetComponentsInChildren<wsFlareCar>();
-                if (_g.Length > 0)
-                    foreach (wsFlareCar _go in _g)
-                        Destroy(_go.gameObject);
+                wsFlareCar[] _glows = LightMesh.GetComponentsInChildren<wsFlareCar>();
+                if (_glows.Length > 0)
+                    foreach (wsFlareCar _glow in _glows)
+                        Destroy(_glow.gameObject);
 
                 enabled = canGlow = false;
 
@@ -219,10 +219,10 @@ public class VehicleLights : MonoBehaviour {
     {
         if (Physics.Raycast(com.Data.CenterOfMass.position, Vector3.down, out Shadow.rHit, 20))
         {
-            Vector3 _vP = transform.position;
-            Vector3 _vT = new Vector3(_vP.x, Mathf.Clamp(Shadow.rHit.point.y + Shadow.Depth, 0.05f, 2), _vP.z);
+            Vector3 _carPos = transform.position;
+            Vector3 _decalPos = new Vector3(_carPos.x, Mathf.Clamp(Shadow.rHit.point.y + Shadow.Depth, 0.05f, 2), _carPos.z);
 
-            Shadow.Decal.transform.position = _vT;
+            Shadow.Decal.transform.position = _decalPos;
             Shadow.Decal.transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, 0);
 
             Shadow.Decal.renderer.enabled = transform.position.y < 2;

@@ -307,7 +307,7 @@ public class VehicleCamera : MonoBehaviour
     myRayTransform.rotation = Quaternion.AngleAxis(myTransform.rotation.eulerAngles.y, Vector3.up);
 
     // Check for collision
-    if (Physics.Raycast(myRayTransform.position, myRayTransform.TransformDirection(Vector3.back), out ClippingValues.detector, ClippingValues.range, (int)DeflectTo))
+    if (Physics.Raycast(myRayTransform.position, myRayTransform.TransformDirection(Vector3.back), out ClippingValues.detector, ClippingValues.range, DeflectTo))
     {
       nearFac = 1f - Mathf.Min(ClippingValues.detector.distance, ClippingValues.range) / ClippingValues.range;
     }

@@ -10,27 +10,27 @@ public class VehicleCameraSetup : MonoBehaviour
   public VehicleCamera.TopViewData TopSetting;
   public VehicleCamera.ClipValueData ClipView;
 
-  VehicleCamera cc; // VehicleCamera include Scripts
+  VehicleCamera vehicleCamera; // VehicleCamera include Scripts
 
   void Start()
   {
     // Copy this data (serialized) exchange with VehicleBase cam data
-    cc = FindObjectOfType(typeof(VehicleCamera)) as VehicleCamera;
-    if (cc)
+    vehicleCamera = FindObjectOfType(typeof(VehicleCamera)) as VehicleCamera;
+    if (vehicleCamera)
     {
-      cc.DefaultView = DefaultSetting;
-      cc.NearView = NearSetting;
-      cc.TopView = TopSetting;
-      cc.ClippingValues = ClipView;
-      cc.TrailerViewFwd = TrailerFwdSetting;
-      cc.TrailerViewRvs = TrailerRvsSetting;
+      vehicleCamera.DefaultView = DefaultSetting;
+      vehicleCamera.NearView = NearSetting;
+      vehicleCamera.TopView = TopSetting;
+      vehicleCamera.ClippingValues = ClipView;
+      vehicleCamera.TrailerViewFwd = TrailerFwdSetting;
+      vehicleCamera.TrailerViewRvs = TrailerRvsSetting;
       // Transfer also Tractor transform objects
-      cc.DefaultView.target = transform.FindChild("camDefault");
-      cc.NearView.bonnetPos = transform.FindChild("camFront");
-      cc.NearView.bootPos = transform.FindChild("camRear");
-      cc.TopView.target = transform.FindChild("camTop") ? transform.FindChild("camTop") : cc.DefaultView.target; // When no camTop was found use DefaultTransform as TopViewTransform
+      vehicleCamera.DefaultView.target = transform.FindChild("camDefault");
+      vehicleCamera.NearView.bonnetPos = transform.FindChild("camFront");
+      vehicleCamera.NearView.bootPos = transform.FindChild("camRear");
+      vehicleCamera.TopView.target = transform.FindChild("camTop") ? transform.FindChild("camTop") : vehicleCamera.DefaultView.target; // When no camTop was found use DefaultTransform as TopViewTransform
       
-      cc.automaticReverse = false;
+      vehicleCamera.automaticReverse = false;
     }
     else
     {
@@ -60,9 +60,9 @@ public class VehicleCameraSetup : MonoBehaviour
     }
 
     // Return Values to VehicleBase Cam Settings
-    cc.StaticView.release = true;
+    vehicleCamera.StaticView.release = true;
     GetComponent<VehicleCOM>().allowCamTurn = true;
-    cc.automaticReverse = gSys.Settings.RearView;
+    vehicleCamera.automaticReverse = gSys.Settings.RearView;
 
 
 

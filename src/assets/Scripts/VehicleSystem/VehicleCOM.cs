@@ -307,7 +307,7 @@ public class VehicleCOM : MonoBehaviour
 	// tow hitch controls
 	// =================================================================================
 
-	public bool TowHitchOk
+	public bool TowHitchOverloaded
 	{
 		get
 		{
@@ -544,12 +544,12 @@ public class VehicleCOM : MonoBehaviour
 
 				case QualityStage.Low:
 				case QualityStage.Medium:
-					Material lowMat = Resources.Load<Material>("Player/_lowChassisMat") as Material;
+					Material lowMat = Resources.Load<Material>("Player/_lowChassisMat");
 
 					lowMat.SetTexture( "_MainTex", orig.GetTexture( "_MainTex" ) );
 					lowMat.SetTexture( "_Cube",    orig.GetTexture( "_Cube" ) );
-					transform.FindChild("Body").renderer.sharedMaterial = lowMat as Material;
-					return lowMat as Material;
+					transform.FindChild("Body").renderer.sharedMaterial = lowMat;
+					return lowMat;
 			}
 		}
 	}
@@ -566,11 +566,11 @@ public class VehicleCOM : MonoBehaviour
 
 				case QualityStage.Low:
 				case QualityStage.Medium:
-					Material lowMat = Resources.Load<Material>("Player/_lowWheelMat") as Material;
+					Material lowMat = Resources.Load<Material>("Player/_lowWheelMat");
 
 					lowMat.SetTexture( "_MainTex", orig.GetTexture( "_MainTex" ) );
 					lowMat.SetTexture( "_Cube",    orig.GetTexture( "_Cube" ) );
-					return lowMat as Material;
+					return lowMat;
 			}
 		}
 	}

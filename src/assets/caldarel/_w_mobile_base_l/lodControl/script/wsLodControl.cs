@@ -55,8 +55,7 @@ public class wsLodControl : MonoBehaviour {
 		{
 		   if(GetComponent<wsLodMesh>())
 		   {
-			  var cMesh = GetComponent<wsLodMesh>();
-			  Cluster = new wsLodMesh[]{cMesh};
+			  Cluster = new wsLodMesh[]{GetComponent<wsLodMesh>()};
 		   }
 
 		   if(Cluster.Length == 0)
@@ -70,7 +69,7 @@ public class wsLodControl : MonoBehaviour {
 
 
 		// set up the operation mode
-		controlMode = (controlModeData)(((Root.Rectangular) ? ((Root.Areas.Length == 1) ? (int)controlModeData.RectSingle : (int)controlModeData.RectMulti) : ((Root.Areas.Length == 1) ? (int)controlModeData.CircSingle : (int)controlModeData.CircMulti)));
+		controlMode = (Root.Rectangular) ? ((Root.Areas.Length == 1) ? controlModeData.RectSingle : controlModeData.RectMulti) : ((Root.Areas.Length == 1) ? controlModeData.CircSingle : controlModeData.CircMulti);
 	}
 
 	IEnumerator getRightActor()
@@ -137,7 +136,7 @@ public class wsLodControl : MonoBehaviour {
 	void circularSingleUpdate()
 	{
 	   // here we take only x of the size
-	   if(checkCircular((Vector3)get2dActorPos(), (Vector3)Root.Areas[0].Origine, Root.Areas[0].Size.x))
+	   if(checkCircular(get2dActorPos(), Root.Areas[0].Origine, Root.Areas[0].Size.x))
 	   {
 		  switchToAssociate(0);
 	   }
@@ -152,7 +151,7 @@ public class wsLodControl : MonoBehaviour {
 	   // here we take only x of the size
 	   for (int i = 0, s = Root.Areas.Length; i < s; i++) 
 	   {
-		  if(checkCircular((Vector3)get2dActorPos(), (Vector3)Root.Areas[i].Origine, Root.Areas[i].Size.x))
+		  if(checkCircular(get2dActorPos(), Root.Areas[i].Origine, Root.Areas[i].Size.x))
 		  {
 			 switchToAssociate(i);
 			 break;
@@ -210,8 +209,7 @@ public class wsLodControl : MonoBehaviour {
 	   {
 		  if(GetComponent<wsLodMesh>())
 		  {
-			 var cMesh = GetComponent<wsLodMesh>();
-			 Cluster = new wsLodMesh[]{cMesh};
+			 Cluster = new wsLodMesh[]{GetComponent<wsLodMesh>()};
 		  }
 		  else
 		  {

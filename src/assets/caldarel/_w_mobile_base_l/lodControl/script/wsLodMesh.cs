@@ -11,13 +11,13 @@ public class wsLodMesh : MonoBehaviour {
 	public Mesh Farest;
 
 	// root components
-	private MeshFilter meshInput;
+	private MeshFilter meshFilter;
 	[HideInInspector]
 	public MeshRenderer render;
 
 	public void Awake()
 	{
-	   meshInput = GetComponent<MeshFilter>();
+	   meshFilter = GetComponent<MeshFilter>();
 	   render = GetComponent<MeshRenderer>();
 	}
 
@@ -29,7 +29,7 @@ public class wsLodMesh : MonoBehaviour {
 		  case(LodStages.Near):
 			 if(Near != null) 
 			 { 
-				meshInput.mesh = Near;  
+				meshFilter.mesh = Near;  
 				render.enabled = true;
 			 }
 			 else
@@ -40,7 +40,7 @@ public class wsLodMesh : MonoBehaviour {
 		  case(LodStages.Medium):
 			 if(Medium != null)
 			 { 
-				meshInput.mesh = Medium; 
+				meshFilter.mesh = Medium; 
 				render.enabled = true;
 			 }
 			 else
@@ -51,7 +51,7 @@ public class wsLodMesh : MonoBehaviour {
 		  case(LodStages.Far):
 			 if(Far != null)
 			 { 
-				meshInput.mesh = Far;
+				meshFilter.mesh = Far;
 				render.enabled = true;
 			 }
 			 else
@@ -62,7 +62,7 @@ public class wsLodMesh : MonoBehaviour {
 		  case(LodStages.Farest):
 			 if(Farest != null)
 			 { 
-				meshInput.mesh = Farest;
+				meshFilter.mesh = Farest;
 				render.enabled = true;
 			 }
 			 else
@@ -76,6 +76,6 @@ public class wsLodMesh : MonoBehaviour {
 	private void culled()
 	{
 	   render.enabled = false;
-	   meshInput.mesh = null;
+	   meshFilter.mesh = null;
 	}
 }
